@@ -1,0 +1,421 @@
+using MvvmCross.Commands;
+using FantasyNameGenerator.DataAccess;
+using FantasyNameGenerator.Models;
+using FantasyNameGenerator.Models.Enums;
+using Microsoft.Extensions.Logging;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace FantasyNameGenerator.Core.ViewModels;
+
+public class NameGeneratorViewModel : BaseViewModel<string>
+{
+    #region Repositories
+
+    private readonly IDataRepository _dataRepository;
+    private readonly IFavoriteRepository _favoriteRepository;
+    private readonly ITagRepository _tagRepository;
+
+    #endregion
+
+    #region Constructors
+
+    public NameGeneratorViewModel(ILoggerFactory logProvider, IMvxNavigationService navigationService, IFavoriteRepository favoriteRepository, IDataRepository dataRepository, ITagRepository tagRepository) : base(logProvider, navigationService)
+    {
+        _dataRepository = dataRepository;
+        _favoriteRepository = favoriteRepository;
+        _tagRepository = tagRepository;
+    }
+
+    #endregion
+
+    #region Variables
+
+    private Category category;
+    private List<FavoriteEntity> favorites;
+    private Gender lastGender;
+    private ResultModel selectedResult;
+
+    public TypeEntity Type { get; set; }
+
+    public bool IsMaleSelected { get; set; }
+
+    public bool IsFemaleSelected { get; set; }
+
+    public EventHandler? SetFiltersEvent { get; set; }
+
+    public List<ResultModel> allMaleNames = new List<ResultModel>();
+
+    public List<ResultModel> allFemaleNames = new List<ResultModel>();
+
+    public List<ResultModel> maleNames = new List<ResultModel>();
+
+    public List<ResultModel> femaleNames = new List<ResultModel>();
+
+    #endregion
+
+    #region Lifecycle
+
+    public override void ViewCreated()
+    {
+        base.ViewCreated();
+        InitData();
+    }
+
+    private void InitData()
+    {
+        logger.LogTrace(TAG + ".InitData");
+
+        // Runs off the UI thread, and the loader stays shown until the first batch is built.
+        Task.Run(async () =>
+        {
+            using (loaderService.Loading("Loading data..."))
+            {
+                // Loaded before names are built because every name is checked against this list.
+                favorites = await _favoriteRepository.GetAll(category);
+                DataNameModel res = await GetData();
+                if (res.MaleFirstValues != null)
+                {
+                    // Both name parts are shuffled and the combined list is shuffled again below.
+                    // For example, 3 first parts and 4 second parts give 12 candidates, minus any
+                    // already saved as favourites.
+                    foreach (string x in res.MaleFirstValues.OrderBy(x => Guid.NewGuid()))
+                    {
+                        if (res.MaleSecondValues != null)
+                        {
+                            foreach (string y in res.MaleSecondValues.OrderBy(x => Guid.NewGuid()))
+                            {
+                                string fullName = x + " " + y;
+                                // Favourites are excluded up front, so saved names never appear in
+                                // a fresh pool.
+                                if (!favorites.Any(x => x.Name == fullName))
+                                {
+                                    allMaleNames.Add(new ResultModel(fullName, Gender.MALE, false));
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (!favorites.Any(f => f.Name == x))
+                            {
+                                allMaleNames.Add(new ResultModel(x, Gender.MALE, false));
+                            }
+                        }
+                    }
+
+                    allMaleNames = allMaleNames.OrderBy(x => Guid.NewGuid()).ToList();
+                }
+
+                if (res.FemaleFirstValues != null)
+                {
+                    foreach (string x in res.FemaleFirstValues.OrderBy(x => Guid.NewGuid()))
+                    {
+                        if (res.FemaleSecondValues != null)
+                        {
+                            foreach (string y in res.FemaleSecondValues.OrderBy(x => Guid.NewGuid()))
+                            {
+                                string fullName = x + " " + y;
+                                if (!favorites.Any(x => x.Name == fullName))
+                                {
+                                    allFemaleNames.Add(new ResultModel(fullName, Gender.FEMALE, false));
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (!favorites.Any(f => f.Name == x))
+                            {
+                                allFemaleNames.Add(new ResultModel(x, Gender.FEMALE, false));
+                            }
+                        }
+                    }
+
+                    allFemaleNames = allFemaleNames.OrderBy(x => Guid.NewGuid()).ToList();
+                }
+
+                // Filters are raised before the queues are filled and the first batch is
+                // generated, so the first batch respects any filter they set.
+                SetFiltersEvent?.Invoke(this, EventArgs.Empty);
+                RestoreNames();
+                GenerateResults();
+            }
+        });
+    }
+
+    public override void SpecificPrepare(string parameter)
+    {
+        logger.LogTrace(TAG + ".SpecificPrepare");
+
+        try
+        {
+            // The parameter is a JSON object with "Category" and "Type". On any parse failure the
+            // error is logged and both keep their previous values.
+            JObject parsedParam = JsonConvert.DeserializeObject<JObject>(parameter);
+            category = parsedParam["Category"].ToObject<Category>();
+            Type = parsedParam["Type"].ToObject<TypeEntity>();
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "");
+        }
+    }
+
+    #endregion
+
+    #region Commands
+
+    private IMvxCommand<ResultModel> _selectResultCommand;
+    public IMvxCommand<ResultModel> SelectResultCommand => _selectResultCommand ?? (_selectResultCommand = new MvxCommand<ResultModel>(result =>
+    {
+        logger.LogTrace(TAG + ".SelectResultCommand");
+
+        try
+        {
+            // The result is stored so ContinueCommand can act on it, whether it runs now or after
+            // an ad.
+            selectedResult = result;
+
+            // ContinueCommand runs here only when no ad is shown.
+            if (!TryShowAd())
+            {
+                ContinueCommand.Execute();
+            }
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "");
+        }
+    }));
+
+    private IMvxAsyncCommand _continueCommand;
+    public IMvxAsyncCommand ContinueCommand => _continueCommand ?? (_continueCommand = new MvxAsyncCommand(async () =>
+    {
+        logger.LogTrace(TAG + ".ContinueCommand");
+
+        try
+        {
+            // The icon is toggled before the repository call, so the UI responds immediately.
+            selectedResult.IsFavorite = !selectedResult.IsFavorite;
+            selectedResult.RefreshIcon();
+
+            if (selectedResult.IsFavorite)
+            {
+                FavoriteEntity favorite = await _favoriteRepository.Get(selectedResult.Name, category, Type.Type);
+                if (favorite == null)
+                {
+                    // Custom favourites are stored under OTHER. Tags are matched by full name,
+                    // gender name or type name.
+                    favorite = new FavoriteEntity(selectedResult.Name, category == Category.CUSTOM ? Category.OTHER : category, Type.Type, await GetTags(selectedResult, Type));
+                    if (await _favoriteRepository.Add(favorite))
+                    {
+                        // Kept in sync locally so later refills skip this name.
+                        favorites.Add(favorite);
+                        messenger.Publish(new AddFavoriteMessage(this, favorite));
+                    }
+                }
+            }
+            else
+            {
+                FavoriteEntity favorite = await _favoriteRepository.Get(selectedResult.Name, category, Type.Type);
+                if (favorite != null && await _favoriteRepository.Delete(favorite.Id))
+                {
+                    // Removing it locally lets the name return to the pool on the next refill.
+                    favorites.Remove(favorites.FirstOrDefault(x => x.Id == favorite.Id));
+                    messenger.Publish(new DeleteFavoriteMessage(this, favorite.Id, category));
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "");
+        }
+
+        // Runs whether or not the toggle succeeded.
+        loaderService.HideLoading();
+    }));
+
+    private async Task<List<TagEntity>> GetTags(ResultModel result, TypeEntity type)
+    {
+        logger.LogTrace(TAG + ".GetTags");
+
+        try
+        {
+            List<TagEntity> tags = await _tagRepository.GetAll();
+            return tags.Where(x => x.Name == result.Name || x.Name == result.Gender.ToString() || x.Name == type.Name).ToList();
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "");
+            // A tag lookup failure still lets the favourite be saved, just without tags.
+            return new List<TagEntity>();
+        }
+    }
+
+    private IMvxCommand<ResultModel> _copyResultCommand;
+    public IMvxCommand<ResultModel> CopyResultCommand => _copyResultCommand ?? (_copyResultCommand = new MvxCommand<ResultModel>(result =>
+    {
+        logger.LogTrace(TAG + ".CopyResultCommand");
+
+        CopyName(result.Name);
+    }));
+
+    #endregion
+
+    #region Functions
+
+    /// <summary>
+    /// Copies the shuffled pools into working queues that GenerateResults consumes from the front.
+    /// The full pools themselves are left untouched.
+    /// </summary>
+    public void RestoreNames()
+    {
+        logger.LogTrace(TAG + ".RestoreNames");
+
+        maleNames.Clear();
+        maleNames.AddRange(allMaleNames);
+
+        femaleNames.Clear();
+        femaleNames.AddRange(allFemaleNames);
+    }
+
+    public void GenerateResults()
+    {
+        logger.LogTrace(TAG + ".GenerateResults");
+
+        try
+        {
+            // When the working queue runs dry it is refilled from the full pool. Favourites saved
+            // in the meantime are dropped and the order is reshuffled, so names repeat in a new
+            // order.
+            if (!maleNames.Any())
+            {
+                allMaleNames = allMaleNames.Where(x => !favorites.Any(y => x.Name == y.Name)).OrderBy(x => Guid.NewGuid()).ToList();
+                maleNames.AddRange(allMaleNames);
+            }
+
+            if (!femaleNames.Any())
+            {
+                allFemaleNames = allFemaleNames.Where(x => !favorites.Any(y => x.Name == y.Name)).OrderBy(x => Guid.NewGuid()).ToList();
+                femaleNames.AddRange(allFemaleNames);
+            }
+
+            List<BaseResultModel> results = new List<BaseResultModel>();
+
+            // Each call appends at most 5 × 20 = 100 names. Slots whose pool is empty add nothing,
+            // so a batch can be shorter or empty.
+            for (int z = 0; z < 5; z++)
+            {
+                for (int y = 0; y < 20; y++)
+                {
+                    // With no gender filter the gender flips on every slot, so batches alternate;
+                    // with a filter the chosen gender is fixed. IsMaleSelected wins if both flags
+                    // are set.
+                    Gender g = !IsMaleSelected && !IsFemaleSelected ?
+                               lastGender == Gender.MALE ? Gender.FEMALE : Gender.MALE :
+                               IsMaleSelected ? Gender.MALE : Gender.FEMALE;
+
+                    if (g == Gender.MALE)
+                    {
+                        if (maleNames.Any())
+                        {
+                            results.Add(maleNames.First());
+                            maleNames.RemoveAt(0);
+                        }
+                        else if (femaleNames.Any() && !IsMaleSelected)
+                        {
+                            results.Add(femaleNames.First());
+                            femaleNames.RemoveAt(0);
+                        }
+                    }
+                    else if (g == Gender.FEMALE)
+                    {
+                        if (femaleNames.Any())
+                        {
+                            results.Add(femaleNames.First());
+                            femaleNames.RemoveAt(0);
+                        }
+                        else if (maleNames.Any() && !IsFemaleSelected)
+                        {
+                            results.Add(maleNames.First());
+                            maleNames.RemoveAt(0);
+                        }
+                    }
+
+                    // lastGender is updated even when a slot added nothing, so alternation
+                    // continues from this slot into the next batch.
+                    lastGender = g;
+                }
+            }
+
+            // Results is rebuilt as a new collection holding old plus new items. Assigning it
+            // through SetProperty raises the change notification, so the list grows instead of
+            // being replaced.
+            List<BaseResultModel> res = Results.ToList();
+            res.AddRange(results);
+            Results = new MvxObservableCollection<BaseResultModel>(res);
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "");
+        }
+    }
+
+    private async Task<DataNameModel> GetData()
+    {
+        logger.LogTrace(TAG + ".GetData");
+
+        if (category == Category.CUSTOM)
+        {
+            // Custom data merges only first parts from every entry. With no second parts, the
+            // names built from it are single words.
+            DataNameModel result = new DataNameModel();
+            IEnumerable<DataEntity> data = await _dataRepository.GetAll(category);
+
+            foreach (DataEntity x in data)
+            {
+                if (x.MaleFirstValues != null)
+                {
+                    if (result.MaleFirstValues == null)
+                    {
+                        result.MaleFirstValues = new List<string>();
+                    }
+                    result.MaleFirstValues.AddRange(x.MaleFirstValues);
+                }
+                if (x.FemaleFirstValues != null)
+                {
+                    if (result.FemaleFirstValues == null)
+                    {
+                        result.FemaleFirstValues = new List<string>();
+                    }
+                    result.FemaleFirstValues.AddRange(x.FemaleFirstValues);
+                }
+            }
+
+            return result;
+        }
+        else
+        {
+            // Other categories read one entry for this category and type, and that entry supplies
+            // all four part lists.
+            DataEntity data = await _dataRepository.Get(category, Type.Type);
+            return new DataNameModel()
+            {
+                MaleFirstValues = data.MaleFirstValues,
+                MaleSecondValues = data.MaleSecondValues,
+                FemaleFirstValues = data.FemaleFirstValues,
+                FemaleSecondValues = data.FemaleSecondValues
+            };
+        }
+    }
+
+    #endregion
+
+    #region Properties
+
+    private MvxObservableCollection<BaseResultModel> _results = new MvxObservableCollection<BaseResultModel>();
+    public MvxObservableCollection<BaseResultModel> Results { get => _results; set => SetProperty(ref _results, value); }
+
+    #endregion
+}

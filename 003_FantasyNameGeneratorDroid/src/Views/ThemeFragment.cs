@@ -1,0 +1,39 @@
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using FantasyNameGenerator.Models;
+using AndroidX.Fragment.App;
+using CheeseBind;
+
+namespace FantasyNameGenerator.Droid.Views
+{
+    /// <summary>
+    /// One page of the theme store, showing the theme's background picture.
+    /// </summary>
+    public class ThemeFragment : Fragment
+    {
+        private ThemeModel _theme;
+
+        [BindView(Resource.Id.imageview_themefragment)] ImageView imageView;
+
+        public ThemeFragment(ThemeModel theme)
+        {
+            _theme = theme;
+        }
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            var view = inflater.Inflate(Resource.Layout.theme_fragment, container, false);
+            Cheeseknife.Bind(this, view);
+
+            // The drawable is looked up by name at run time; a name with no matching drawable
+            // gives id 0 and no image.
+            imageView.SetImageResource(Activity.Resources.GetIdentifier(
+                _theme.Background,
+                "drawable",
+                Activity.PackageName));
+
+            return view;
+        }
+    }
+}

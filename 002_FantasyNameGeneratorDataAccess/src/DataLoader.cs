@@ -96,7 +96,7 @@ namespace FantasyNameGenerator.DataAccess
                     return "Place_names";
                 case Category.Real:
                     return "Real_names";
-                case Category.Item:
+                case Category.Items:
                     return "Items";
                 default:
                     // Categories with no file (Random, for example) produce a path with an empty

@@ -2,7 +2,7 @@ using System;
 
 namespace FantasyNameGenerator.Models
 {
-    public class Enums
+    namespace Enums
     {
         public enum Category
         {

@@ -153,7 +153,7 @@ namespace FantasyNameGenerator.Services
         {
             _logger.LogTrace(TAG + ".PurchaseItem");
 
-            var result = PurchaseResult.UnknownFailed;
+            var result = PurchaseResult.GeneralError;
 
             var billing = CrossInAppBilling.Current;
 
@@ -163,7 +163,7 @@ namespace FantasyNameGenerator.Services
 
                 if (!isConnected)
                 {
-                    return PurchaseResult.Disconnected;
+                    return PurchaseResult.ServiceUnavailable;
                 }
 
                 var purchase = await billing.PurchaseAsync(product_id, ItemType.InAppPurchase);
@@ -184,7 +184,7 @@ namespace FantasyNameGenerator.Services
                         }
                     }
 
-                    result = isValidated ? PurchaseResult.Success : PurchaseResult.UnknownFailed;
+                    result = isValidated ? PurchaseResult.Purchased : PurchaseResult.GeneralError;
                 }
             }
             catch (InAppBillingPurchaseException purchaseEx)
@@ -193,19 +193,19 @@ namespace FantasyNameGenerator.Services
                 switch (purchaseEx.PurchaseError)
                 {
                     case PurchaseError.BillingUnavailable:
-                        return PurchaseResult.NotAvailable;
+                        return PurchaseResult.BillingUnavailable;
                     case PurchaseError.UserCancelled:
-                        return PurchaseResult.Cancelled;
+                        return PurchaseResult.UserCancelled;
                     case PurchaseError.AppStoreUnavailable:
-                        return PurchaseResult.Unavailable;
+                        return PurchaseResult.AppStoreUnavailable;
                     case PurchaseError.PaymentNotAllowed:
-                        return PurchaseResult.UserNotAllowed;
+                        return PurchaseResult.PaymentNotAllowed;
                     case PurchaseError.PaymentInvalid:
-                        return PurchaseResult.Invalid;
+                        return PurchaseResult.PaymentInvalid;
                     case PurchaseError.ServiceUnavailable:
-                        return PurchaseResult.Disconnected;
+                        return PurchaseResult.ServiceUnavailable;
                     default:
-                        return PurchaseResult.UnknownFailed;
+                        return PurchaseResult.GeneralError;
                 }
             }
             catch (Exception ex)

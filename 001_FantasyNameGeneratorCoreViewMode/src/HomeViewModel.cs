@@ -63,9 +63,9 @@ namespace FantasyNameGenerator.Core.ViewModels
         {
             logger.LogTrace(TAG + ".SelectMenuItemCommand");
 
-            // Custom has no type list. It is PRO-only and opens the name screen directly with a
+            // Random has no type list. It is PRO-only and opens the name screen directly with a
             // built-in "Random names" type.
-            if (menuItem.Category == Category.Custom)
+            if (menuItem.Category == Category.Random)
             {
                 if (!SettingsService.IsProActive)
                 {
@@ -76,13 +76,13 @@ namespace FantasyNameGenerator.Core.ViewModels
 
                 await NavigationService.Navigate<NameGeneratorViewModel, string>(JsonConvert.SerializeObject(new
                 {
-                    Category = Category.Custom,
+                    Category = Category.Random,
                     Type = new TypeEntity()
                     {
-                        Category = Category.Custom,
+                        Category = Category.Random,
                         Icon = "ic_dices",
                         Name = "Random names",
-                        Type = Models.Enums.Type.RandomNames
+                        Type = Models.Enums.Type.Random
                     }
                 }));
             }
@@ -111,7 +111,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                     {
                        new HomeModel("Random names",
                        "random_names",
-                       Category.Custom),
+                       Category.Random),
 
                        new HomeModel("Ancient names",
                        "ancient_names",
@@ -123,7 +123,7 @@ namespace FantasyNameGenerator.Core.ViewModels
 
                        new HomeModel("Items & Weapon",
                        "items_names",
-                       Category.Item),
+                       Category.Items),
 
                        new HomeModel("Place names",
                        "place_names",
@@ -131,11 +131,11 @@ namespace FantasyNameGenerator.Core.ViewModels
 
                        new HomeModel("Real names",
                        "real_names",
-                       Category.RealNames),
+                       Category.Real),
 
                        new HomeModel("Other names",
                        "other_names",
-                       Category.Place2)
+                       Category.Other)
                     };
                 }
                 return _menuItems;

@@ -92,7 +92,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                                 // a fresh pool.
                                 if (!favorites.Any(x => x.Name == fullName))
                                 {
-                                    allMaleNames.Add(new ResultModel(fullName, Gender.MALE, false));
+                                    allMaleNames.Add(new ResultModel(fullName, Gender.Male, false));
                                 }
                             }
                         }
@@ -100,7 +100,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                         {
                             if (!favorites.Any(f => f.Name == x))
                             {
-                                allMaleNames.Add(new ResultModel(x, Gender.MALE, false));
+                                allMaleNames.Add(new ResultModel(x, Gender.Male, false));
                             }
                         }
                     }
@@ -119,7 +119,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                                 string fullName = x + " " + y;
                                 if (!favorites.Any(x => x.Name == fullName))
                                 {
-                                    allFemaleNames.Add(new ResultModel(fullName, Gender.FEMALE, false));
+                                    allFemaleNames.Add(new ResultModel(fullName, Gender.Female, false));
                                 }
                             }
                         }
@@ -127,7 +127,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                         {
                             if (!favorites.Any(f => f.Name == x))
                             {
-                                allFemaleNames.Add(new ResultModel(x, Gender.FEMALE, false));
+                                allFemaleNames.Add(new ResultModel(x, Gender.Female, false));
                             }
                         }
                     }
@@ -205,9 +205,9 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                 FavoriteEntity favorite = await _favoriteRepository.Get(selectedResult.Name, category, Type.Type);
                 if (favorite == null)
                 {
-                    // Custom favourites are stored under OTHER. Tags are matched by full name,
+                    // Random favourites are stored under Other. Tags are matched by full name,
                     // gender name or type name.
-                    favorite = new FavoriteEntity(selectedResult.Name, category == Category.CUSTOM ? Category.OTHER : category, Type.Type, await GetTags(selectedResult, Type));
+                    favorite = new FavoriteEntity(selectedResult.Name, category == Category.Random ? Category.Other : category, Type.Type, await GetTags(selectedResult, Type));
                     if (await _favoriteRepository.Add(favorite))
                     {
                         // Kept in sync locally so later refills skip this name.
@@ -313,10 +313,10 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                     // with a filter the chosen gender is fixed. IsMaleSelected wins if both flags
                     // are set.
                     Gender g = !IsMaleSelected && !IsFemaleSelected ?
-                               lastGender == Gender.MALE ? Gender.FEMALE : Gender.MALE :
-                               IsMaleSelected ? Gender.MALE : Gender.FEMALE;
+                               lastGender == Gender.Male ? Gender.Female : Gender.Male :
+                               IsMaleSelected ? Gender.Male : Gender.Female;
 
-                    if (g == Gender.MALE)
+                    if (g == Gender.Male)
                     {
                         if (maleNames.Any())
                         {
@@ -329,7 +329,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                             femaleNames.RemoveAt(0);
                         }
                     }
-                    else if (g == Gender.FEMALE)
+                    else if (g == Gender.Female)
                     {
                         if (femaleNames.Any())
                         {
@@ -366,9 +366,9 @@ public class NameGeneratorViewModel : BaseViewModel<string>
     {
         logger.LogTrace(TAG + ".GetData");
 
-        if (category == Category.CUSTOM)
+        if (category == Category.Random)
         {
-            // Custom data merges only first parts from every entry. With no second parts, the
+            // Random data merges only first parts from every entry. With no second parts, the
             // names built from it are single words.
             DataNameModel result = new DataNameModel();
             IEnumerable<DataEntity> data = await _dataRepository.GetAll(category);

@@ -1,8 +1,6 @@
 using MvvmCross.Commands;
-using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
-using FantasyNameGenerator.Core.Services;
 using FantasyNameGenerator.Models.Enums;
 using FantasyNameGenerator.Services;
 using System;
@@ -37,30 +35,30 @@ namespace FantasyNameGenerator.Core.ViewModels
 				{
 					// Only a successful purchase sets pro; it returns at once, leaving the block,
 					// so the restart check below runs only after failures.
-					case PurchaseResult.Successful:
+					case PurchaseResult.Purchased:
 						Log.LogDebug(TAG, "Purchased");
 						SettingsService.IsProActive = true;
 						ShowToast("Payment confirmed. Thank You.", true);
 						return;
-					case PurchaseResult.Unavailable:
+					case PurchaseResult.BillingUnavailable:
 						ShowToast("Payments appear to be unavailable, please try again later.", true);
 						break;
-					case PurchaseResult.Cancelled:
+					case PurchaseResult.UserCancelled:
 						ShowToast("The purchase has been cancelled.", true);
 						break;
-					case PurchaseResult.ServiceTimeoutException:
+					case PurchaseResult.AppStoreUnavailable:
 						ShowToast("Currently, the app store appears to be unavailable. Please try again later.", true);
 						break;
-					case PurchaseResult.ItemUnavailable:
+					case PurchaseResult.PaymentNotAllowed:
 						ShowToast("Payment does not appear to be enabled, please try again.", true);
 						break;
-					case PurchaseResult.DeveloperError:
+					case PurchaseResult.PaymentInvalid:
 						ShowToast("Your payment appears to be invalid, please try again.", true);
 						break;
 					case PurchaseResult.ServiceUnavailable:
 						ShowToast("Connection error, please try again.", true);
 						break;
-					case PurchaseResult.Unknown:
+					case PurchaseResult.GeneralError:
 						ShowToast("Unknown error, please try again.", true);
 						break;
 				}

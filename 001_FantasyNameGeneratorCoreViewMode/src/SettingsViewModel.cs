@@ -1,15 +1,12 @@
 using MvvmCross.Commands;
-using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
-using FantasyNameGenerator.Core.Helpers;
 using FantasyNameGenerator.Models;
 using FantasyNameGenerator.Models.Enums;
 using FantasyNameGenerator.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FantasyNameGenerator.Core.Services;
 using FantasyNameGenerator.Core.ViewModels.Main.Settings;
 using Microsoft.Extensions.Logging;
 
@@ -29,20 +26,20 @@ namespace FantasyNameGenerator.Core.ViewModels
 
 			    retval.Add(new SettingsModel("Theme store", "ic_theme", Setting.ThemeStore, true, false));
 
-			    retval.Add(new SettingsModel("Manage tags", "{fa_tags}", Setting.Tags, true, true));
+			    retval.Add(new SettingsModel("Manage tags", "{fa_tags}", Setting.ManageTags, true, true));
 
 			    // Buy and restore entries appear only while pro is inactive.
 			    if (!SettingsService.IsProActive)
 			    {
 				    retval.Add(new SettingsModel("Unlock PRO", "ic_remove_ads", Setting.RemoveAds, false, false));
-                    retval.Add(new SettingsModel("Restore purchase", "ic_restore", Setting.Restore, false, false));
+                    retval.Add(new SettingsModel("Restore purchase", "ic_restore", Setting.RestorePurchase, false, false));
                 }
 
                 retval.Add(new SettingsModel("About", "{fa_info}", Setting.About, true, true));
 
-			    retval.Add(new SettingsModel("Rate app", "{fa_star}", Setting.Review, true, true));
+			    retval.Add(new SettingsModel("Rate app", "{fa_star}", Setting.RateApp, true, true));
 
-                retval.Add(new SettingsModel("Privacy policy", "ic_password", Setting.Policy, true, false));
+                retval.Add(new SettingsModel("Privacy policy", "ic_password", Setting.PrivacyPolicy, true, false));
 			    retval.Add(new SettingsModel("Contact us", "{fa_envelope}", Setting.Contact, false, true));
                 
                 return retval;
@@ -65,7 +62,7 @@ namespace FantasyNameGenerator.Core.ViewModels
 		        case Setting.ThemeStore:
 			        await NavigationService.Navigate<ThemeViewModel>();
 			        break;
-		        case Setting.Tags:
+		        case Setting.ManageTags:
 			        // When an ad is shown, the continue step is not run here.
 			        if (!TryShowAd())
 			        {
@@ -75,13 +72,13 @@ namespace FantasyNameGenerator.Core.ViewModels
 		        case Setting.About:
 			        await NavigationService.Navigate<AboutViewModel>();
 			        break;
-		        case Setting.Review:
+		        case Setting.RateApp:
 			        helperService.ShowMarket();
 			        break;
 		        case Setting.RemoveAds:
 			        await NavigationService.Navigate<ProViewModel>();
 			        break;
-		        case Setting.Restore:
+		        case Setting.RestorePurchase:
 			        // Restoring needs the store, so it stops early with a toast when offline.
 			        if (!helperService.IsConnected)
 			        {
@@ -109,7 +106,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                             RestartAppEvent?.Invoke(this, EventArgs.Empty);
                     }
                     break;
-		        case Setting.Policy:
+		        case Setting.PrivacyPolicy:
 			        await NavigationService.Navigate<BrowserViewModel>();
                     break;
 		        case Setting.Contact:

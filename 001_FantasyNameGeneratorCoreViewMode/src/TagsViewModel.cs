@@ -52,7 +52,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             // catches its own errors, so the task never faults.
             _ = Task.Run(async () =>
             {
-                using (loaderService.Loading(message: "Loading data..."))
+                using (loaderService.Loading("Loading data..."))
                 {
                     await LoadTags();
                 }
@@ -90,7 +90,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             popupService.ShowInputPopup(
                 title: "Add new tag",
                 hint: "Value",
-                confirmPopupAction: async () =>
+                buttonAction: async () =>
                 {
                     try
                     {
@@ -127,7 +127,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                         logger.LogError(e, "");
                     }
                 },
-                inputType: InputType.NoEmoji
+                inputType: InputType.Text
             );
         }
 
@@ -136,10 +136,11 @@ namespace FantasyNameGenerator.Core.ViewModels
             logger.LogTrace(TAG + ".DeleteTag");
             popupService.ShowPopup(
                 title: tag.Name,                    
-                description: "Are you sure you want to delete?", 
-                confirmPopupAction: async () =>
+                content: "Are you sure you want to delete?", 
+                firstButtonText: "Yes",
+                firstButtonAction: async () =>
                 {
-                    using (loaderService.Loading(message: "Deleting tag..."))
+                    using (loaderService.Loading("Deleting tag..."))
                     {
                         try
                         {
@@ -193,11 +194,11 @@ namespace FantasyNameGenerator.Core.ViewModels
                         }
                     }
                 },
-                cancelPopupAction: () =>
+                secondButtonText: "No",
+                secondButtonAction: () =>
                 {
                     return;
-                },
-                showCancelButton: true
+                }
             );
         }
 
@@ -215,7 +216,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             popupService.ShowInputPopup(
                 title: "Edit tag",
                 hint: "Value",
-                confirmPopupAction: async () => {
+                buttonAction: async () => {
                     try
                     {
                         // An unchanged name does nothing. Duplicates are matched on ToString(),
@@ -230,7 +231,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                             }
                             else
                             {
-                                using (loaderService.Loading(message: "Updating tag..."))
+                                using (loaderService.Loading("Updating tag..."))
                                 {
                                     await Task.Delay(50);
 
@@ -280,7 +281,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                         logger.LogError(e, "");
                     }
                 },
-                inputType: InputType.NoEmoji,
+                inputType: InputType.Text,
                 inputText: tag.Name
             );
         }
@@ -316,7 +317,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             popupService.ShowCheckBoxPopup(
                 "Filter tags",
                 filters,
-                confirmPopupAction: async () =>
+                actionSave: async () =>
                 {
                     // EnumValue was stored as (int)Filter in GetDefaultFilterOptions, so the cast
                     // restores it.
@@ -330,7 +331,7 @@ namespace FantasyNameGenerator.Core.ViewModels
 
                     await LoadTags();
                 },
-                cancelPopupAction: () =>
+                actionCancel: () =>
                 {
                     // Cancel throws away checkbox changes by rebuilding from the saved settings.
                     filters = GetDefaultFilterOptions();

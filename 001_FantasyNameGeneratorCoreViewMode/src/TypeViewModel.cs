@@ -143,9 +143,9 @@ namespace FantasyNameGenerator.Core.ViewModels
         {
             logger.LogTrace(TAG + ".ContinueCommand");
 
-            // Place, Place2 and Item use the place screen. All other categories use the name
+            // Place, Other and Items use the place screen. All other categories use the name
             // screen. Both screens get the same JSON shape.
-            if (Category == Category.Place || Category == Category.Place2 || Category == Category.Item)
+            if (Category == Category.Place || Category == Category.Other || Category == Category.Items)
             {
                 await NavigationService.Navigate<PlaceGeneratorViewModel, string>(JsonConvert.SerializeObject(new { Category, Type = selectedType.TypeEntity }));
             }

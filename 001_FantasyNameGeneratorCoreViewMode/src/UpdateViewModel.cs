@@ -65,10 +65,10 @@ namespace FantasyNameGenerator.Core.ViewModels
                             var types = await _typeRepository.Get(category);
                             foreach (var type in types)
                             {
-                                // Profession, office and location hold a single list of values;
+                                // Place, other and items hold a single list of values;
                                 // every other category holds male and female first and second
                                 // names.
-                                if (category == Models.Enums.Category.Profession || category == Models.Enums.Category.Office || category == Models.Enums.Category.Location)
+                                if (category == Models.Enums.Category.Place || category == Models.Enums.Category.Other || category == Models.Enums.Category.Items)
                                 {
                                     var dataPlaceModel = JsonConvert.DeserializeObject<Models.DataPlaceModel>(DataLoader.GetData(category, type));
 

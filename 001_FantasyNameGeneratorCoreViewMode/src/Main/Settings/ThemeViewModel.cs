@@ -63,7 +63,7 @@ namespace FantasyNameGenerator.Core.ViewModels.Main.Settings
                 Themes = await billingService.CheckPurchasedThemes(Themes);
                 // The default background has no image and is always available, so it is placed
                 // first, ahead of the purchasable ones.
-                Themes.Insert(0, new ThemeModel(Theme.None, "Background", "background", string.Empty));
+                Themes.Insert(0, new ThemeModel(Theme.Background, "Background", "background", string.Empty));
                 Themes.First().IsAvailable = true;
             }
         }

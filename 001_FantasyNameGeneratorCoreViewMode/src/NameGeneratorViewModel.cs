@@ -223,7 +223,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                 {
                     // Removing it locally lets the name return to the pool on the next refill.
                     favorites.Remove(favorites.FirstOrDefault(x => x.Id == favorite.Id));
-                    messenger.Publish(new DeleteFavoriteMessage(this, favorite.Id, category));
+                    messenger.Publish(new DeleteFavoriteMessage(this, favorite.Id, favorite.Category));
                 }
             }
         }

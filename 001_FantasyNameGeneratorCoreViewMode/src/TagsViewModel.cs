@@ -158,11 +158,7 @@ namespace FantasyNameGenerator.Core.ViewModels
 
                                 var favorites = await _favoriteRepository.GetAll();
 
-                                // List.ForEach with an async lambda does not await it: each update
-                                // runs fire-and-forget, so LoadTags and the toast below can run
-                                // before the saved entries are written, and their exceptions skip
-                                // the surrounding catch.
-                                favorites.ForEach(async favorite =>
+                                foreach (var favorite in favorites)
                                 {
                                     var tags = favorite.Tags;
                                     var tagToRemove = tags?.FirstOrDefault(x => x.Id == tag.Id);
@@ -178,7 +174,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                                         await _favoriteRepository.Update(favorite);
                                         messenger.Publish(new UpdateFavoriteMessage(this, favorite));
                                     }
-                                });
+                                }
 
                                 await LoadTags();
                                 ShowToast("The tag has been deleted.", false);
@@ -246,25 +242,23 @@ namespace FantasyNameGenerator.Core.ViewModels
                                         await tagRepository.Update(tag);
 
                                         var favorites = await _favoriteRepository.GetAll();
-                                        // Same fire-and-forget pattern as in DeleteTag: LoadTags
-                                        // below does not wait for these updates.
-                                        favorites.ForEach(async favorite =>
+                                        foreach (var favorite in favorites)
                                         {
-                                            var tags = favorite.Tags;
-                                            var tagToRemove = tags?.FirstOrDefault(x => x.Id == tag.Id);
+                                            var favoriteTags = favorite.Tags;
+                                            var tagToRemove = favoriteTags?.FirstOrDefault(x => x.Id == tag.Id);
                                             if (tagToRemove != null)
                                             {
                                                 // The saved entry keeps its own copy of the tag, so
                                                 // the new name is copied in and re-serialized; the
                                                 // tag row update alone does not change it.
                                                 tagToRemove.Name = tag.Name;
-                                                favorite.SerializedTags = JsonConvert.SerializeObject(tags);
+                                                favorite.SerializedTags = JsonConvert.SerializeObject(favoriteTags);
                                                 await _favoriteRepository.Update(favorite);
                                             }
                                             // Published for every saved entry, even ones that do
                                             // not hold the renamed tag.
                                             messenger.Publish(new UpdateFavoriteMessage(this, favorite));
-                                        });
+                                        }
 
                                         await LoadTags();
                                     }

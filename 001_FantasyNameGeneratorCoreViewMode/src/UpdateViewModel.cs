@@ -48,13 +48,14 @@ namespace FantasyNameGenerator.Core.ViewModels
                     try
                     {
                         // Each repository is cleared before its bundled data is added, so a rerun
-                        // does not leave duplicates. A false result from any step clears
-                        // updateResult but does not stop the later steps.
-                        updateResult &= await _tagRepository.DeleteAll();
+                        // does not leave duplicates. Clearing an empty table returns false, so only
+                        // the adds count: a false add clears updateResult but does not stop the
+                        // later steps.
+                        await _tagRepository.DeleteAll();
                         updateResult &= await _tagRepository.Add(DataLoader.GetTags());
-                        updateResult &= await _typeRepository.DeleteAll();
+                        await _typeRepository.DeleteAll();
                         updateResult &= await _typeRepository.Add(DataLoader.GetTypes());
-                        updateResult &= await _dataRepository.DeleteAll();
+                        await _dataRepository.DeleteAll();
 
                         var categories = (Models.Enums.Category[])System.Enum.GetValues(typeof(Models.Enums.Category));
 

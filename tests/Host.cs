@@ -125,7 +125,12 @@ public class Host : IMvxViewPresenter, IPopupService, IHelperService, IDatabaseS
     // IPopupService: records what is shown; a test presses the buttons.
     public string InputText_1 { get; set; } = "";
     public string InputText_2 { get; set; } = "";
-    public void ShowToast(string message, bool isLongToastLength = false) => Toasts.Add(message);
+    public Action<string>? OnToast;
+    public void ShowToast(string message, bool isLongToastLength = false)
+    {
+        OnToast?.Invoke(message);
+        Toasts.Add(message);
+    }
     public void ShowPopup(string title, string content, string firstButtonText, Action firstButtonAction, string secondButtonText = null, Action secondButtonAction = null, bool isCancelable = true)
     {
         Popups.Add(title);
@@ -134,7 +139,12 @@ public class Host : IMvxViewPresenter, IPopupService, IHelperService, IDatabaseS
     }
     public void ShowSnackBar(object view, string message, int lengthIndefinite, string actionText = "", Action action = null) => Toasts.Add(message);
     public void DismissSnackBar() { }
-    public void ShowCheckBoxPopup(string title, List<CheckBoxModel> items, Action actionSave, Action actionCancel) => ShowPopup(title, "", "", actionSave, "", actionCancel);
+    public List<CheckBoxModel> CheckBoxes { get; private set; } = new();
+    public void ShowCheckBoxPopup(string title, List<CheckBoxModel> items, Action actionSave, Action actionCancel)
+    {
+        CheckBoxes = items;
+        ShowPopup(title, "", "", actionSave, "", actionCancel);
+    }
     public void ShowRadioGroupPopup(string title, List<RadioModel> items, Action actionSave, Action actionCancel) => ShowPopup(title, "", "", actionSave, "", actionCancel);
     public void ShowInputPopup(string title, string hint, Action buttonAction, InputType inputType, string inputText = "") => ShowPopup(title, hint, "", buttonAction);
     public void ShowInputPopup2(string title, string firstHint, string secondHint, Action buttonAction, InputType firstInputType, InputType secondInputType, string firstInputText = "", string secondInputText = "") => ShowPopup(title, firstHint, "", buttonAction);

@@ -30,29 +30,29 @@ public static class AndroidHelper
     {
         switch (SettingsService.SelectedTheme)
         {
-            case Theme.GrayedGrape: return Resource.Style.AppTheme_GrayedGrape;
-            case Theme.ElegantEggplant: return Resource.Style.AppTheme_ElegantEggplant;
-            case Theme.MistyMountain: return Resource.Style.AppTheme_MistyMountain;
-            case Theme.RomanticRhubarb: return Resource.Style.AppTheme_RomanticRhubarb;
-            case Theme.SmokyBacon: return Resource.Style.AppTheme_SmokyBacon;
-            case Theme.EarthyBrown: return Resource.Style.AppTheme_EarthyBrown;
-            case Theme.MorningFog: return Resource.Style.AppTheme_MorningFog;
-            case Theme.AntiqueBrass: return Resource.Style.AppTheme_AntiqueBrass;
-            case Theme.SaharaSand: return Resource.Style.AppTheme_SaharaSand;
-            case Theme.AcidCandy: return Resource.Style.AppTheme_AcidCandy;
-            case Theme.MarzipanMoon: return Resource.Style.AppTheme_MarzipanMoon;
-            case Theme.StarDust: return Resource.Style.AppTheme_StarDust;
-            case Theme.NightLion: return Resource.Style.AppTheme_NightLion;
-            case Theme.GingerLemonade: return Resource.Style.AppTheme_GingerLemonade;
-            case Theme.PumpkinPie: return Resource.Style.AppTheme_PumpkinPie;
-            case Theme.SpinachSmoothie: return Resource.Style.AppTheme_SpinachSmoothie;
-            case Theme.GreenBean: return Resource.Style.AppTheme_GreenBean;
-            case Theme.Strawberry: return Resource.Style.AppTheme_Strawberry;
-            case Theme.Blueberry: return Resource.Style.AppTheme_Blueberry;
-            case Theme.HunterTwilight: return Resource.Style.AppTheme_HunterTwilight;
-            case Theme.SchoolOfMermaids: return Resource.Style.AppTheme_SchoolOfMermaids;
-            case Theme.MidnightMystery: return Resource.Style.AppTheme_MidnightMystery;
-            case Theme.GoldenAutumn: return Resource.Style.AppTheme_GoldenAutumn;
+            case Theme.Background_1: return Resource.Style.AppTheme_GrayedGrape;
+            case Theme.Background_2: return Resource.Style.AppTheme_ElegantEggplant;
+            case Theme.Background_3: return Resource.Style.AppTheme_MistyMountain;
+            case Theme.Background_4: return Resource.Style.AppTheme_RomanticRhubarb;
+            case Theme.Background_5: return Resource.Style.AppTheme_SmokyBacon;
+            case Theme.Background_6: return Resource.Style.AppTheme_EarthyBrown;
+            case Theme.Background_7: return Resource.Style.AppTheme_MorningFog;
+            case Theme.Background_8: return Resource.Style.AppTheme_AntiqueBrass;
+            case Theme.Background_9: return Resource.Style.AppTheme_SaharaSand;
+            case Theme.Background_10: return Resource.Style.AppTheme_AcidCandy;
+            case Theme.Background_11: return Resource.Style.AppTheme_MarzipanMoon;
+            case Theme.Background_12: return Resource.Style.AppTheme_StarDust;
+            case Theme.Background_13: return Resource.Style.AppTheme_NightLion;
+            case Theme.Background_14: return Resource.Style.AppTheme_GingerLemonade;
+            case Theme.Background_15: return Resource.Style.AppTheme_PumpkinPie;
+            case Theme.Background_16: return Resource.Style.AppTheme_SpinachSmoothie;
+            case Theme.Background_17: return Resource.Style.AppTheme_GreenBean;
+            case Theme.Background_18: return Resource.Style.AppTheme_Strawberry;
+            case Theme.Background_19: return Resource.Style.AppTheme_Blueberry;
+            case Theme.Background_20: return Resource.Style.AppTheme_HunterTwilight;
+            case Theme.Background_21: return Resource.Style.AppTheme_SchoolOfMermaids;
+            case Theme.Background_22: return Resource.Style.AppTheme_MidnightMystery;
+            case Theme.Background_23: return Resource.Style.AppTheme_GoldenAutumn;
             default: return Resource.Style.AppTheme_SinisterSlate;
         }
     }

@@ -1,4 +1,3 @@
-using FantasyNameGenerator.Models.Enums;
 using FantasyNameGenerator.Services;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;

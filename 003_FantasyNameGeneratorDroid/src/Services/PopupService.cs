@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using InputType = FantasyNameGenerator.Models.Enums.InputType;
 
 namespace FantasyNameGenerator.Droid.Services
 {

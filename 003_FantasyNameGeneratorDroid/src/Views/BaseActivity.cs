@@ -8,7 +8,6 @@ using Android.Views.InputMethods;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using Com.Google.Android.Ump;
 using FantasyNameGenerator.Core.ViewModels;
 using FantasyNameGenerator.Droid.Common;
 using Google.Android.Material.AppBar;

@@ -7,7 +7,6 @@ using System;
 using MvvmCross.Commands;
 
 using FantasyNameGenerator.Core.ViewModels;
-using FantasyNameGenerator.Droid.Common.MvvmCross;
 using Microsoft.Extensions.Logging;
 
 namespace FantasyNameGenerator.Droid.Views

@@ -20,8 +20,8 @@ namespace FantasyNameGenerator.Droid.Views
     /// and view pager IDs.
     /// </summary>
     [Register("FavoritesFragment")]
-    [MvxTabLayoutPresentation(TabLayoutResourceId = Resource.Id.tabLayout, ViewPagerResourceId = Resource.Id.viewPager, ActivityHostViewModelType = typeof(MainViewModel))]
-    [MvxTabLayoutPresentation(TabLayoutResourceId = Resource.Id.tabLayout, ViewPagerResourceId = Resource.Id.viewPager, FragmentHostViewType = typeof(MainActivity))]
+    [MvxTabLayoutPresentation(TabLayoutResourceId = Resource.Id.tabLayout_themeactivity, ViewPagerResourceId = Resource.Id.viewPager_mainactivity, ActivityHostViewModelType = typeof(MainViewModel))]
+    [MvxTabLayoutPresentation(TabLayoutResourceId = Resource.Id.tabLayout_themeactivity, ViewPagerResourceId = Resource.Id.viewPager_mainactivity, FragmentHostViewType = typeof(MainActivity))]
     public class FavoritesFragment : BaseFragment<FavoritesViewModel>
     {
         /// <summary>
@@ -31,27 +31,27 @@ namespace FantasyNameGenerator.Droid.Views
         private readonly List<MvxBundle> _bundles = new() {
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.AncientNames.ToString()}
+                        {"Category", Models.Enums.Category.Ancient.ToString()}
                     }),
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.FantasyNames.ToString()}
+                        {"Category", Models.Enums.Category.Fantasy.ToString()}
                     }),
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.ItemsNames.ToString()}
+                        {"Category", Models.Enums.Category.Items.ToString()}
                     }),
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.PlaceNames.ToString()}
+                        {"Category", Models.Enums.Category.Place.ToString()}
                     }),
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.RealNames.ToString()}
+                        {"Category", Models.Enums.Category.Real.ToString()}
                     }),
                     new MvxBundle(new Dictionary<string, string>
                     {
-                        {"Category", Models.Enums.Category.OtherNames.ToString()}
+                        {"Category", Models.Enums.Category.Other.ToString()}
                     })
                 };
 

@@ -85,7 +85,7 @@ namespace FantasyNameGenerator.Droid.Views
 
                     switch (purchaseResult)
                     {
-                        case Models.Enums.PurchaseResult.Success:
+                        case Models.Enums.PurchaseResult.Purchased:
                             ViewModel.popupService.ShowToast("Payment confirmed. Thank You.", true);
                             // Only success unlocks the theme; every other result just shows a
                             // message and leaves the theme locked.
@@ -93,7 +93,7 @@ namespace FantasyNameGenerator.Droid.Views
                             RunOnUiThread(() => buttonText.Text = "SELECT THEME");
                             break;
 
-                        case Models.Enums.PurchaseResult.ServiceUnavailable:
+                        case Models.Enums.PurchaseResult.BillingUnavailable:
                             ViewModel.popupService.ShowToast("Payments appear to be unavailable, please try again later.", true);
                             break;
 
@@ -101,7 +101,7 @@ namespace FantasyNameGenerator.Droid.Views
                             ViewModel.popupService.ShowToast("The purchase has been cancelled.", true);
                             break;
 
-                        case Models.Enums.PurchaseResult.StoreUnavailable:
+                        case Models.Enums.PurchaseResult.AppStoreUnavailable:
                             ViewModel.popupService.ShowToast("Currently, the app store appears to be unavailable. Please try again later.", true);
                             break;
 
@@ -109,11 +109,11 @@ namespace FantasyNameGenerator.Droid.Views
                             ViewModel.popupService.ShowToast("Payment does not appear to be enabled, please try again.", true);
                             break;
 
-                        case Models.Enums.PurchaseResult.InvalidPayment:
+                        case Models.Enums.PurchaseResult.PaymentInvalid:
                             ViewModel.popupService.ShowToast("Your payment appears to be invalid, please try again.", true);
                             break;
 
-                        case Models.Enums.PurchaseResult.NetworkError:
+                        case Models.Enums.PurchaseResult.ServiceUnavailable:
                             ViewModel.popupService.ShowToast("Connection error, please try again.", true);
                             break;
 

@@ -86,12 +86,12 @@ namespace FantasyNameGenerator.Droid.Views
             // The toolbar title comes from this; a category not listed gives an empty title.
             switch (ViewModel.Category)
             {
-                case Models.Enums.Category.AncientNames: return "Ancient names";
-                case Models.Enums.Category.FantasyNames: return "Fantasy names";
+                case Models.Enums.Category.Ancient: return "Ancient names";
+                case Models.Enums.Category.Fantasy: return "Fantasy names";
                 case Models.Enums.Category.Items: return "Items & Weapon";
-                case Models.Enums.Category.OtherNames: return "Other names";
-                case Models.Enums.Category.PlaceNames: return "Place names";
-                case Models.Enums.Category.RealNames: return "Real names";
+                case Models.Enums.Category.Other: return "Other names";
+                case Models.Enums.Category.Place: return "Place names";
+                case Models.Enums.Category.Real: return "Real names";
                 default: return string.Empty;
             }
         }

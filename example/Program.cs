@@ -22,7 +22,7 @@ Directory.CreateDirectory(folder);
 Console.WriteLine($"Fantasy Name Generator: data in {folder}. Type help for the commands.");
 
 var popups = new PopupService();
-var host = new ConsoleHost();
+var host = new ConsoleHost(popups);
 CrossSettings.Current = new SettingsImplementation(Path.Combine(folder, "settings.json"));
 Mvx.IoCProvider.RegisterSingleton<ILoggerFactory>(LoggerFactory.Create(b => b.AddConsole(o => o.LogToStandardErrorThreshold = LogLevel.Trace).SetMinimumLevel(LogLevel.Error)));
 Mvx.IoCProvider.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
@@ -65,9 +65,12 @@ class ConsoleHost : IMvxViewPresenter
     // The category pages that FavoritesFragment builds, in its order.
     private static readonly string[] FavoritePages = { "Ancient", "Fantasy", "Items", "Place", "Real", "Other" };
 
+    private readonly PopupService _popups;
     private readonly List<IMvxViewModel> _screens = new();
     private IMvxViewModel _current;
     private IMvxViewModel _printed;
+
+    public ConsoleHost(PopupService popups) => _popups = popups;
 
     public Task<bool> Show(MvxViewModelRequest request)
     {
@@ -196,8 +199,9 @@ class ConsoleHost : IMvxViewPresenter
             var result = method.Invoke(_current, parameters.Select((p, i) => Convert(i < arguments.Length ? arguments[i] : null, p.ParameterType)).ToArray());
             if (result is Task task) await task;
         }
-        if (_current == _printed) await Settle(true);
-        return true;
+        // A popup that waits for its answer stays the last thing shown.
+        if (_current == _printed && !_popups.IsWaiting) await Settle(true);
+        return !_popups.IsWaiting;
     }
 
     /// <summary>Turns a typed value into the member's type; a number picks an item of the screen's lists.</summary>

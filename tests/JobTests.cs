@@ -15,15 +15,15 @@ namespace FantasyNameGenerator.Tests;
 /// <summary>One test a job of JOBS.md, through the view models as App joins them.</summary>
 public class JobTests
 {
-    private static async Task<FavoritesAndroidViewModel> FavoritesList(Host host, Category category)
+    /// <summary>A favourites page as FavoritesFragment builds it.</summary>
+    private static Task<FavoritesAndroidViewModel> FavoritesList(Host host, Category category)
     {
         var loader = host.Resolve<IMvxViewModelLoader>();
         var list = (FavoritesAndroidViewModel)loader.LoadViewModel(
             new MvxViewModelRequest<FavoritesAndroidViewModel>(new MvxBundle(new Dictionary<string, string> { { "Category", category.ToString() } }), null), null);
         list.ViewCreated();
         list.SetAllTags();
-        await Task.CompletedTask;
-        return list;
+        return Task.FromResult(list);
     }
 
     private static string Generator(Category category, string typeName, Host host)
@@ -41,6 +41,12 @@ public class JobTests
         Assert.Equal(1, SettingsService.AppRunCount);
         Assert.False(SettingsService.IsProActive);
         var types = host.Resolve<ITypeRepository>();
+        foreach (var bundled in DataLoader.GetTypes())
+        {
+            Assert.Contains(await types.Get(bundled.Category), x => x.Type == bundled.Type);
+            var data = await host.Resolve<IDataRepository>().Get(bundled.Category, bundled.Type);
+            Assert.NotEmpty(data.SerializedValues != null ? data.Values : data.MaleFirstValues.Concat(data.FemaleFirstValues).Concat(data.MaleSecondValues).Concat(data.FemaleSecondValues).ToList());
+        }
         var elf = (await types.Get(Category.Fantasy)).Single(x => x.Name == "Elf");
         elf.IsStarred = true;
         await types.Update(elf);

@@ -1,3 +1,5 @@
+// Console stand-ins for the platform services that the Android head registers (003 Services/:
+// DatabaseService, HelperService, PopupService), used by the console host in Program.cs.
 using System.Net.NetworkInformation;
 using FantasyNameGenerator.Models;
 using FantasyNameGenerator.Models.Enums;

@@ -68,14 +68,20 @@ namespace FantasyNameGenerator.Core.ViewModels
         }
 
         /// <summary>
-        /// True when a view was asked to show a full-screen ad: never for PRO, not within
-        /// INTERSTITIAL_INTERVAL of the last one, and not when no view listens.
+        /// A full-screen ad may be shown: never for PRO, and not within INTERSTITIAL_INTERVAL of the
+        /// last one. The Android ad managers ask the same.
+        /// </summary>
+        public static bool IsFullScreenAdAllowed =>
+            !SettingsService.IsProActive
+            && DateTime.UtcNow - SettingsService.LastInterstitialDisplayDate >= Constants.INTERSTITIAL_INTERVAL;
+
+        /// <summary>
+        /// True when a view was asked to show a full-screen ad: only when one is allowed and a view
+        /// listens.
         /// </summary>
         public bool TryShowAd()
         {
-            if (SettingsService.IsProActive
-                || DateTime.UtcNow - SettingsService.LastInterstitialDisplayDate < Constants.INTERSTITIAL_INTERVAL
-                || ShowAdEvent == null)
+            if (!IsFullScreenAdAllowed || ShowAdEvent == null)
             {
                 return false;
             }

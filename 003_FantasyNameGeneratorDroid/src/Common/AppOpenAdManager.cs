@@ -2,6 +2,7 @@ using Android.App;
 using Android.Gms.Ads;
 using Android.Gms.Ads.Hack;
 using FantasyNameGenerator.Droid.Listeners;
+using FantasyNameGenerator.Core.ViewModels;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;
 using System;
@@ -43,7 +44,7 @@ namespace FantasyNameGenerator.Droid.Common
         public bool ShowAdIfAvailable(EventHandler continueEvent)
         {
             var activity = Platform.CurrentActivity;
-            if (IsShowingAd || AppOpenAd == null || !IsAdAllowed || activity == null)
+            if (IsShowingAd || AppOpenAd == null || !BaseViewModel.IsFullScreenAdAllowed || activity == null)
             {
                 return false;
             }
@@ -55,7 +56,7 @@ namespace FantasyNameGenerator.Droid.Common
 
         private bool Load(EventHandler onAdLoaded, EventHandler onAdFailedToLoad)
         {
-            if (isLoading || AppOpenAd != null || !IsAdAllowed)
+            if (isLoading || AppOpenAd != null || !BaseViewModel.IsFullScreenAdAllowed)
             {
                 return false;
             }

@@ -1,18 +1,16 @@
 using Android.App;
 using Android.Gms.Ads;
 using Android.OS;
-using FantasyNameGenerator.Core;
 using FantasyNameGenerator.Services;
 using Google.Ads.Mediation.Admob;
 using Microsoft.Extensions.Logging;
 using MvvmCross;
-using System;
 
 namespace FantasyNameGenerator.Droid.Common
 {
     /// <summary>
-    /// Shared by the full-screen ad managers: the ad request, and whether a full-screen ad may be
-    /// shown now.
+    /// Shared by the full-screen ad managers: their logger and the ad request. Whether an ad may be
+    /// shown is BaseViewModel.IsFullScreenAdAllowed, the same rule as TryShowAd.
     /// </summary>
     public abstract class BaseAdManager
     {
@@ -39,13 +37,5 @@ namespace FantasyNameGenerator.Droid.Common
             }
             return builder.Build();
         }
-
-        /// <summary>
-        /// Never for PRO, and not within the interval of the last full-screen ad, as
-        /// BaseViewModel.TryShowAd.
-        /// </summary>
-        protected static bool IsAdAllowed =>
-            !SettingsService.IsProActive
-            && DateTime.UtcNow - SettingsService.LastInterstitialDisplayDate >= Constants.INTERSTITIAL_INTERVAL;
     }
 }

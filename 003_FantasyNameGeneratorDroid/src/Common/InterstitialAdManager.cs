@@ -2,6 +2,7 @@ using Android.App;
 using Android.Gms.Ads;
 using Android.Gms.Ads.Interstitial;
 using FantasyNameGenerator.Services;
+using FantasyNameGenerator.Core.ViewModels;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;
 
@@ -43,7 +44,7 @@ namespace FantasyNameGenerator.Droid.Common
         public bool ShowAdIfAvailable(Android.Gms.Ads.FullScreenContentCallback fullScreenContentCallback)
         {
             var activity = Platform.CurrentActivity;
-            if (IsShowingAd || InterstitialAd == null || !IsAdAllowed || activity == null)
+            if (IsShowingAd || InterstitialAd == null || !BaseViewModel.IsFullScreenAdAllowed || activity == null)
             {
                 return false;
             }

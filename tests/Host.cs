@@ -91,6 +91,17 @@ public class Host : IMvxViewPresenter, IPopupService, IHelperService, IDatabaseS
         return viewModel;
     }
 
+    /// <summary>Opens Random names from Home, as a PRO user does.</summary>
+    public async Task<Core.ViewModels.NameGeneratorViewModel> OpenRandomNames()
+    {
+        SettingsService.IsProActive = true;
+        var home = await Open<Core.ViewModels.HomeViewModel>();
+        await home.SelectMenuItemCommand.ExecuteAsync(home.MenuItems[0]);
+        var generator = Created<Core.ViewModels.NameGeneratorViewModel>();
+        await Until(() => generator.Results.Count > 0);
+        return generator;
+    }
+
     /// <summary>Runs the app start (UpdateActivity's StartUpdate) and waits for its navigation.</summary>
     public async Task<IMvxViewModel> StartUp()
     {

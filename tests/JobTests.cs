@@ -186,11 +186,7 @@ public class JobTests
     {
         var host = new Host();
         await host.StartUp();
-        SettingsService.IsProActive = true;
-        var home = await host.Open<HomeViewModel>();
-        await home.SelectMenuItemCommand.ExecuteAsync(home.MenuItems[0]);
-        var generator = host.Created<NameGeneratorViewModel>();
-        await Host.Until(() => generator.Results.Count > 0);
+        var generator = await host.OpenRandomNames();
         var fantasyFirstNames = (await host.Resolve<IDataRepository>().GetAll(Category.Fantasy)).SelectMany(x => x.MaleFirstValues.Concat(x.FemaleFirstValues)).ToList();
         Assert.All(generator.Results.Cast<ResultModel>(), x => Assert.Contains(x.Name, fantasyFirstNames));
 

@@ -56,11 +56,7 @@ public class RuleTests
     {
         var host = new Host();
         await host.StartUp();
-        SettingsService.IsProActive = true;
-        var home = await host.Open<HomeViewModel>();
-        await home.SelectMenuItemCommand.ExecuteAsync(home.MenuItems[0]);
-        var random = host.Created<NameGeneratorViewModel>();
-        await Host.Until(() => random.Results.Count > 0);
+        var random = await host.OpenRandomNames();
         Assert.Equal(100, random.Results.Count);
         random.GenerateResults();
         Assert.Equal(200, random.Results.Count);

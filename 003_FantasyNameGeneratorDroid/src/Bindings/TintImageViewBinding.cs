@@ -1,5 +1,4 @@
 using Android.Widget;
-using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding.Target;
 using MvvmCross.Plugin.Color.Platforms.Android;
 
@@ -14,8 +13,6 @@ namespace FantasyNameGenerator.Droid.Bindings
         public TintImageViewBinding(ImageView target) : base(target)
         {
         }
-
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
 
         protected override void SetValueImpl(ImageView target, System.Drawing.Color value)
         {

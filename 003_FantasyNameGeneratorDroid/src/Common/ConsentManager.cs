@@ -28,7 +28,7 @@ namespace FantasyNameGenerator.Droid.Common
 
         public void RequestConsentInfoUpdate()
         {
-            var parameters = new ConsentRequestParameters.Builder().SetTagForUnderAgeOfConsent(false).Build();
+            var parameters = new ConsentRequestParameters.Builder().Build();
             _consentInformation.RequestConsentInfoUpdate(_activity, parameters, this, this);
         }
 

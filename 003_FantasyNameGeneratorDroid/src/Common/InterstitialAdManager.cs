@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Gms.Ads;
+using Android.Gms.Ads.Hack;
 using Android.Gms.Ads.Interstitial;
 using FantasyNameGenerator.Services;
 using FantasyNameGenerator.Core.ViewModels;
@@ -54,7 +55,7 @@ namespace FantasyNameGenerator.Droid.Common
             return true;
         }
 
-        private class LoadCallback : InterstitialAdLoadCallback
+        private class LoadCallback : FixedInterstitialAdLoadCallback
         {
             private readonly InterstitialAdManager _manager;
 

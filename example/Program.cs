@@ -6,7 +6,9 @@ using System.Reflection;
 using Acr.UserDialogs;
 using FantasyNameGenerator.Core;
 using FantasyNameGenerator.Core.ViewModels;
+using FantasyNameGenerator.Core.ViewModels.Main.Settings;
 using FantasyNameGenerator.Example;
+using PurchaseResult = FantasyNameGenerator.Models.Enums.PurchaseResult;
 using FantasyNameGenerator.Services;
 using Microsoft.Extensions.Logging;
 using MvvmCross;
@@ -44,9 +46,12 @@ while (true)
     if (line == null || line.Trim() == "quit") break;
     try
     {
-        if (popups.IsWaiting) popups.Answer(line);
-        else if (!await host.Run(line.Trim())) continue;
-        await host.Settle();
+        if (popups.IsWaiting)
+        {
+            popups.Answer(line);
+            await host.Settle(true);
+        }
+        else if (await host.Run(line.Trim())) await host.Settle();
     }
     catch (Exception exception)
     {
@@ -67,6 +72,8 @@ class ConsoleHost : IMvxViewPresenter
 
     private readonly PopupService _popups;
     private readonly List<IMvxViewModel> _screens = new();
+    // The screens in the order they were last shown: closing one shows the one shown before it.
+    private readonly List<IMvxViewModel> _history = new();
     private IMvxViewModel _current;
     private IMvxViewModel _printed;
 
@@ -115,12 +122,19 @@ class ConsoleHost : IMvxViewPresenter
                     page.SetAllTags();
                 }
                 break;
+            case ThemeViewModel theme:
+                // ThemeActivity: availability first, then the page of the theme in use.
+                theme.CheckThemeAvailability().GetAwaiter().GetResult();
+                ShowThemePage(theme, theme.Themes.FindIndex(x => x.Theme == SettingsService.SelectedTheme));
+                break;
         }
     }
 
     private void SwitchTo(IMvxViewModel viewModel)
     {
         _current = viewModel;
+        _history.Remove(viewModel);
+        _history.Add(viewModel);
         viewModel.ViewAppeared();
         // ViewPagerItemFragment tells the favourites screen which category it shows.
         (viewModel as FavoritesAndroidViewModel)?.UpdateCategory();
@@ -129,11 +143,12 @@ class ConsoleHost : IMvxViewPresenter
     private void Destroy(IMvxViewModel viewModel)
     {
         lock (_screens) _screens.Remove(viewModel);
+        _history.Remove(viewModel);
         viewModel.ViewDestroy();
         if (_current == viewModel)
         {
             _current = null;
-            var previous = _screens.LastOrDefault();
+            var previous = _history.LastOrDefault() ?? _screens.LastOrDefault();
             if (previous != null) SwitchTo(previous);
         }
     }
@@ -146,7 +161,7 @@ class ConsoleHost : IMvxViewPresenter
         for (var i = 0; i < 600 && (((UserDialogs.Instance as UserDialogsImplementation)?.IsLoading ?? false) || _current is UpdateViewModel); i++)
             await Task.Delay(50);
         await Task.Delay(100);
-        if (_current != null && (print || _current != _printed)) Print();
+        if (_current != null && !_popups.IsWaiting && (print || _current != _printed)) Print();
     }
 
     public async Task<bool> Run(string line)
@@ -161,7 +176,9 @@ class ConsoleHost : IMvxViewPresenter
                 return false;
             case "help":
                 Console.WriteLine("<command or method> [argument]: run it (a number picks that item of the screen's list)");
-                Console.WriteLine("<property> <value>: set it; screens: list the open screens; switch <n>: go to one; back: close this one; quit");
+                Console.WriteLine("<command> <n>: that command of item n; <property> <value>: set it");
+                Console.WriteLine("favourites page: move <from> <to>, delete <n>; name generator: filter Male|Female|none; theme store: select <n>");
+                Console.WriteLine("screens: list the open screens; switch <n>: go to one; back: close this one; quit");
                 return false;
             case "screens":
                 lock (_screens)
@@ -177,14 +194,29 @@ class ConsoleHost : IMvxViewPresenter
                 return true;
         }
 
+        if (!await RunViewPart(name, argument)) await RunMember(name, argument);
+        // A popup that waits for its answer stays the last thing shown.
+        if (_current == _printed && !_popups.IsWaiting) await Settle(true);
+        return !_popups.IsWaiting;
+    }
+
+    /// <summary>Runs a command or method of the screen, or of an item of its list, or sets a property.</summary>
+    private async Task RunMember(string name, string argument)
+    {
         var type = _current.GetType();
         var property = type.GetProperty(name);
-        if (property != null && property.GetValue(_current) is IMvxCommand command)
+        var methods = type.GetMethods().Where(m => m.Name == name && !m.IsSpecialName);
+        if (property == null && !methods.Any() && int.TryParse(argument, out var number))
         {
-            var parameterType = command.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxCommand<>))?.GetGenericArguments()[0];
-            var parameter = parameterType == null ? null : Convert(argument, parameterType);
-            if (command is IMvxAsyncCommand asyncCommand) await asyncCommand.ExecuteAsync(parameter);
-            else command.Execute(parameter);
+            // A command that the item template binds on each list item: that command of item n.
+            var item = Lists(_current).Select(list => list.Value.Cast<object>().ElementAtOrDefault(number - 1))
+                                      .FirstOrDefault(x => x?.GetType().GetProperty(name)?.GetValue(x) is IMvxCommand)
+                       ?? throw new InvalidOperationException($"{type.Name} and its item {number} have no member {name}");
+            await Execute((IMvxCommand)item.GetType().GetProperty(name).GetValue(item), null);
+        }
+        else if (property != null && property.GetValue(_current) is IMvxCommand command)
+        {
+            await Execute(command, argument);
         }
         else if (property != null && property.CanWrite)
         {
@@ -192,16 +224,100 @@ class ConsoleHost : IMvxViewPresenter
         }
         else
         {
-            var method = type.GetMethods().FirstOrDefault(m => m.Name == name && !m.IsSpecialName)
+            var method = methods.FirstOrDefault()
                          ?? throw new InvalidOperationException($"{type.Name} has no member {name}");
             var parameters = method.GetParameters();
             var arguments = parameters.Length == 1 ? new[] { argument } : argument?.Split(' ') ?? Array.Empty<string>();
             var result = method.Invoke(_current, parameters.Select((p, i) => Convert(i < arguments.Length ? arguments[i] : null, p.ParameterType)).ToArray());
             if (result is Task task) await task;
         }
-        // A popup that waits for its answer stays the last thing shown.
-        if (_current == _printed && !_popups.IsWaiting) await Settle(true);
-        return !_popups.IsWaiting;
+    }
+
+    private async Task Execute(IMvxCommand command, string argument)
+    {
+        var parameterType = command.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxCommand<>))?.GetGenericArguments()[0];
+        var parameter = parameterType == null ? null : Convert(argument, parameterType);
+        if (command is IMvxAsyncCommand asyncCommand) await asyncCommand.ExecuteAsync(parameter);
+        else command.Execute(parameter);
+    }
+
+    /// <summary>
+    /// What a view does by itself with its view model, in its order: the favourites adapter's drag
+    /// and delete, the name generator's gender chips, the theme store's button. False where the
+    /// shown screen has no such part.
+    /// </summary>
+    private async Task<bool> RunViewPart(string name, string argument)
+    {
+        switch (name, _current)
+        {
+            case ("move", FavoritesAndroidViewModel page):
+                // FavoriteRecyclerViewAdapter.OnItemMove
+                var positions = argument.Split(' ').Select(x => int.Parse(x) - 1).ToArray();
+                page.Favorites.Move(positions[0], positions[1]);
+                await page.UpdateFavoritePosition();
+                return true;
+            case ("delete", FavoritesAndroidViewModel page):
+                // FavoriteRecyclerViewAdapter.DeleteItem.OnClick, with its Undo snackbar.
+                var item = page.Favorites[int.Parse(argument) - 1];
+                var index = page.Favorites.IndexOf(item);
+                page.Favorites.Remove(item);
+                await page.UpdateFavoritePosition();
+                page.SetAllTags();
+                page.popupService.ShowSnackBar(null, $"Item deleted: '{item.Name}'", -2, "Undo", async () =>
+                {
+                    page.Favorites.Insert(index, item);
+                    await page.UpdateFavoritePosition();
+                    page.SetAllTags();
+                    await page.Filter();
+                });
+                return true;
+            case ("filter", NameGeneratorViewModel generator):
+                // NameGeneratorActivity.Chip_CheckedChange: one gender at a time, then the list restarts.
+                generator.IsMaleSelected = argument == "Male";
+                generator.IsFemaleSelected = argument == "Female";
+                generator.Results.Clear();
+                generator.RestoreNames();
+                generator.GenerateResults();
+                return true;
+            case ("select", ThemeViewModel theme):
+                // ThemeActivity: the page, then its button.
+                var selected = ShowThemePage(theme, int.Parse(argument) - 1);
+                if (!selected.IsAvailable)
+                {
+                    var result = await theme.billingService.PurchaseItem(selected.ProductID);
+                    theme.popupService.ShowToast(PurchaseToasts[result], true);
+                    if (result == PurchaseResult.Purchased) selected.IsAvailable = true;
+                    return true;
+                }
+                // ThemeActivity.SetTheme: stores it, closes the store and Main, and starts a new Main.
+                SettingsService.SelectedTheme = selected.Theme;
+                _current = null;
+                lock (_screens) _screens.Skip(_screens.FindLastIndex(x => x is MainViewModel)).ToList().ForEach(Destroy);
+                Open(Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(new MvxViewModelRequest(typeof(MainViewModel)), null), true);
+                return true;
+        }
+        return false;
+    }
+
+    private static readonly Dictionary<PurchaseResult, string> PurchaseToasts = new()
+    {
+        [PurchaseResult.Purchased] = "Payment confirmed. Thank You.",
+        [PurchaseResult.BillingUnavailable] = "Payments appear to be unavailable, please try again later.",
+        [PurchaseResult.UserCancelled] = "The purchase has been cancelled.",
+        [PurchaseResult.AppStoreUnavailable] = "Currently, the app store appears to be unavailable. Please try again later.",
+        [PurchaseResult.PaymentNotAllowed] = "Payment does not appear to be enabled, please try again.",
+        [PurchaseResult.PaymentInvalid] = "Your payment appears to be invalid, please try again.",
+        [PurchaseResult.ServiceUnavailable] = "Connection error, please try again.",
+        [PurchaseResult.GeneralError] = "Unknown error, please try again.",
+    };
+
+    /// <summary>ThemeActivity.PageChanged: the button shows unless the page is the theme in use.</summary>
+    private static FantasyNameGenerator.Models.ThemeModel ShowThemePage(ThemeViewModel theme, int position)
+    {
+        var page = theme.Themes[position];
+        theme.IsButtonVisible = SettingsService.SelectedTheme != page.Theme;
+        Console.WriteLine($"[theme] {page.Title}: {(page.IsAvailable ? "SELECT THEME" : "PURCHASE THEME")}");
+        return page;
     }
 
     /// <summary>Turns a typed value into the member's type; a number picks an item of the screen's lists.</summary>

@@ -60,7 +60,10 @@ public class PopupService : IPopupService
     public void ShowToast(string message, bool isLongToastLength = false) => Console.WriteLine($"[toast] {message}");
 
     public void ShowSnackBar(object view, string message, int lengthIndefinite, string actionText = "", Action action = null)
-        => Console.WriteLine($"[snackbar] {message}");
+    {
+        Console.WriteLine($"[snackbar] {message}" + (action != null ? $"  1 = {actionText}, anything else closes it" : ""));
+        if (action != null) _pending = answer => { if (answer == "1") action(); };
+    }
 
     public void DismissSnackBar() { }
 

@@ -102,6 +102,36 @@ public class Host : IMvxViewPresenter, IPopupService, IHelperService, IDatabaseS
         return generator;
     }
 
+    /// <summary>Opens a category's type list from Home's menu, once its types are loaded.</summary>
+    public async Task<Core.ViewModels.TypeViewModel> OpenTypes(Category category)
+    {
+        var home = await Open<Core.ViewModels.HomeViewModel>();
+        await home.SelectMenuItemCommand.ExecuteAsync(home.MenuItems.Single(x => x.Category == category));
+        var types = Created<Core.ViewModels.TypeViewModel>();
+        await Until(() => types.Types != null);
+        return types;
+    }
+
+    /// <summary>Picks a type on its category's list (Home, category, type) and returns the generator it opens.</summary>
+    public async Task<T> OpenGenerator<T>(Category category, string typeName) where T : class, IMvxViewModel
+    {
+        var types = await OpenTypes(category);
+        await types.SelectTypeCommand.ExecuteAsync(types.Types.Single(x => x.Name == typeName));
+        await Until(() => Shown.Last() is T);
+        return Created<T>();
+    }
+
+    /// <summary>Picks a tag on the Tags screen that an add or edit form opens, then shows the form again.</summary>
+    public async Task PickTag(IMvxViewModel form, MvvmCross.Commands.IMvxAsyncCommand addTagsCommand, string name)
+    {
+        await addTagsCommand.ExecuteAsync();
+        var tags = Created<Core.ViewModels.TagsViewModel>();
+        await Until(() => tags.Tags != null);
+        await tags.ChangeTagSelection(tags.Tags!.Single(x => x.Name == name).Id, true);
+        await Close(tags);
+        form.ViewAppeared();
+    }
+
     /// <summary>Runs the app start (UpdateActivity's StartUpdate) and waits for its navigation.</summary>
     public async Task<IMvxViewModel> StartUp()
     {

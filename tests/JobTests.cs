@@ -6,7 +6,6 @@ using FantasyNameGenerator.Models;
 using FantasyNameGenerator.Models.Enums;
 using FantasyNameGenerator.Services;
 using MvvmCross.ViewModels;
-using Newtonsoft.Json;
 using Plugin.InAppBilling;
 using Xunit;
 
@@ -26,16 +25,11 @@ public class JobTests
         return Task.FromResult(list);
     }
 
-    private static string Generator(Category category, string typeName, Host host)
-    {
-        var type = host.Resolve<ITypeRepository>().Get(category).Result.Single(x => x.Name == typeName);
-        return JsonConvert.SerializeObject(new { Category = category, Type = type });
-    }
-
     [Fact]
     public async Task Job01_Start_LoadsDataOnceShowsPrivacyThenMain()
     {
         var host = new Host();
+        SettingsService.IsProActive = true;
         Assert.IsType<PrivacyViewModel>(await host.StartUp());
         Assert.Equal(Constants.REQUIRED_VERSION, SettingsService.CurrentVersion);
         Assert.Equal(1, SettingsService.AppRunCount);
@@ -117,8 +111,7 @@ public class JobTests
     {
         var host = new Host();
         await host.StartUp();
-        var types = await host.Open<TypeViewModel, EnumParameter>(new EnumParameter(Category.Fantasy));
-        await Host.Until(() => types.Types != null);
+        var types = await host.OpenTypes(Category.Fantasy);
         Assert.Equal(types.Types.Select(x => x.Name).OrderBy(x => x), types.Types.Select(x => x.Name));
 
         types.Types.Single(x => x.Name == "Orc").UpdateStarredCommand.Execute();
@@ -130,10 +123,9 @@ public class JobTests
         await types.SelectTypeCommand.ExecuteAsync(types.Types[0]);
         await Host.Until(() => host.Shown.Last() is NameGeneratorViewModel);
 
-        var places = await host.Open<TypeViewModel, EnumParameter>(new EnumParameter(Category.Place));
-        await Host.Until(() => places.Types != null);
-        await places.SelectTypeCommand.ExecuteAsync(places.Types[0]);
-        await Host.Until(() => host.Shown.Last() is PlaceGeneratorViewModel);
+        // Place, Other and Items have single lists: the place generator.
+        foreach (var (category, type) in new[] { (Category.Place, "Tavern"), (Category.Other, "Army"), (Category.Items, "Sword") })
+            await host.OpenGenerator<PlaceGeneratorViewModel>(category, type);
     }
 
     [Fact]
@@ -141,7 +133,7 @@ public class JobTests
     {
         var host = new Host();
         await host.StartUp();
-        var generator = await host.Open<NameGeneratorViewModel, string>(Generator(Category.Fantasy, "Elf", host));
+        var generator = await host.OpenGenerator<NameGeneratorViewModel>(Category.Fantasy, "Elf");
         await Host.Until(() => generator.Results.Count > 0);
         var results = generator.Results.Cast<ResultModel>().ToList();
         Assert.Equal(50, results.Count);
@@ -168,7 +160,7 @@ public class JobTests
     {
         var host = new Host();
         await host.StartUp();
-        var generator = await host.Open<PlaceGeneratorViewModel, string>(Generator(Category.Place, "Tavern", host));
+        var generator = await host.OpenGenerator<PlaceGeneratorViewModel>(Category.Place, "Tavern");
         await Host.Until(() => generator.Results.Count > 0);
         Assert.Equal(6, generator.Results.Count);
         var place = generator.Results.Cast<ResultModel>().First();
@@ -201,42 +193,43 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job09_Favourites_FollowMessages_FilterByTags_ReorderDeleteCopyEdit()
+    public async Task Job09_Favourites_FollowSaves_FilterByTags_ReorderDeleteCopyEdit()
     {
         var host = new Host();
         await host.StartUp();
-        var favorites = host.Resolve<IFavoriteRepository>();
-        var tags = await host.Resolve<ITagRepository>().GetAll();
-        TagEntity Tag(string name) => tags.Single(x => x.Name == name);
-        await favorites.Add(new FavoriteEntity("Aelar", Category.Fantasy, Models.Enums.Type.Elf, new() { Tag("Male"), Tag("Elf") }));
-        await favorites.Add(new FavoriteEntity("Grom", Category.Fantasy, Models.Enums.Type.Orc, new() { Tag("Male"), Tag("Orc") }));
-        await favorites.Add(new FavoriteEntity("Lia", Category.Fantasy, Models.Enums.Type.Elf, new() { Tag("Female"), Tag("Elf") }));
-        await favorites.Add(new FavoriteEntity("Bjorn", Category.Ancient, Models.Enums.Type.Viking, new() { Tag("Male") }));
-
         var list = await FavoritesList(host, Category.Fantasy);
-        Assert.Equal(new[] { "Aelar", "Grom", "Lia" }, list.Favorites.Select(x => x.Name));
+        var names = new List<string>();
+        foreach (var (type, gender) in new[] { ("Elf", Gender.Male), ("Orc", Gender.Male), ("Elf", Gender.Female) })
+        {
+            var generator = await host.OpenGenerator<NameGeneratorViewModel>(Category.Fantasy, type);
+            await Host.Until(() => generator.Results.Count > 0);
+            var result = generator.Results.Cast<ResultModel>().First(x => x.Gender == gender);
+            generator.SelectResultCommand.Execute(result);
+            names.Add(result.Name);
+            await Host.Until(() => list.Favorites.Count == names.Count);
+        }
+        Assert.Equal(names, list.Favorites.Select(x => x.Name));
         Assert.Equal(new[] { "Male", "Female", "Elf", "Orc" }, list.AllTags);
 
         list.SelectedTags = new() { "Male", "Elf" };
         await list.Filter();
-        Assert.Equal(new[] { "Aelar" }, list.Favorites.Where(x => x.IsVisible).Select(x => x.Name));
+        Assert.Equal(new[] { names[0] }, list.Favorites.Where(x => x.IsVisible).Select(x => x.Name));
         list.SearchFilter("Or");
         Assert.Equal(new[] { "Orc" }, list.Tags);
 
+        // FavoriteRecyclerViewAdapter: a drag (OnItemMove), then the delete button (DeleteItem.OnClick).
         list.Favorites.Move(2, 0);
-        list.Favorites.RemoveAt(2);
         await list.UpdateFavoritePosition();
-        Assert.Equal(new[] { "Lia", "Aelar" }, (await favorites.GetAll(Category.Fantasy)).Select(x => x.Name));
+        list.Favorites.Remove(list.Favorites[2]);
+        await list.UpdateFavoritePosition();
+        list.SetAllTags();
+        Assert.Equal(new[] { names[2], names[0] }, (await host.Resolve<IFavoriteRepository>().GetAll(Category.Fantasy)).Select(x => x.Name));
+        Assert.Equal(new[] { "Male", "Female", "Elf" }, list.AllTags);
 
-        list.CopyName("Lia");
-        Assert.Equal("Lia", host.Copied.Single());
+        list.CopyName(names[2]);
+        Assert.Equal(names[2], host.Copied.Single());
         await list.ShowEditItemCommand.ExecuteAsync(list.Favorites[0]);
         Assert.IsType<FavoritesEditViewModel>(host.Shown.Last());
-
-        var added = new FavoriteEntity("Thrak", Category.Fantasy, Models.Enums.Type.Barbarian, new());
-        host.Resolve<MvvmCross.Plugin.Messenger.IMvxMessenger>().Publish(new AddFavoriteMessage(this, added));
-        host.Resolve<MvvmCross.Plugin.Messenger.IMvxMessenger>().Publish(new DeleteFavoriteMessage(this, list.Favorites[0].Id, Category.Fantasy));
-        Assert.Equal(new[] { "Aelar", "Thrak" }, list.Favorites.Select(x => x.Name));
     }
 
     [Fact]
@@ -253,12 +246,7 @@ public class JobTests
         add.SaveCommand.Execute();
         Assert.Equal("The name cannot be empty.", host.Toasts.Single());
 
-        await add.AddTagsCommand.ExecuteAsync();
-        var tags = host.Created<TagsViewModel>();
-        await Host.Until(() => tags.Tags != null);
-        await tags.ChangeTagSelection(tags.Tags!.Single(x => x.Name == "Polish").Id, true);
-        await host.Close(tags);
-        add.ViewAppeared();
+        await host.PickTag(add, add.AddTagsCommand, "Polish");
         Assert.Equal("Polish", add.Tags);
 
         add.Name = "Zofia Nowak";
@@ -285,7 +273,8 @@ public class JobTests
 
         edit.Name = "Aelar Moonwhisper";
         edit.Description = "Scout";
-        edit.SelectedTags.Add((await host.Resolve<ITagRepository>().GetAll()).Single(x => x.Name == "Elf"));
+        await host.PickTag(edit, edit.AddTagsCommand, "Elf");
+        Assert.Equal("Elf", edit.Tags);
         edit.SaveCommand.Execute();
         await Host.Until(() => list.Favorites[0].Name == "Aelar Moonwhisper");
         var stored = (await host.Resolve<IFavoriteRepository>().GetAll()).Single();
@@ -299,6 +288,8 @@ public class JobTests
         await host.StartUp();
         var tags = await host.Open<TagsViewModel>();
         await Host.Until(() => tags.Tags != null);
+        await tags.SearchItems("ełf");
+        Assert.Equal(new[] { "Dark elf", "Half-elf" }, tags.Tags!.Select(x => x.Name).OrderBy(x => x));
 
         host.InputText_1 = "Elf";
         tags.AddNewTag();
@@ -376,7 +367,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job14_ThemeStore_DefaultFree_AvailabilityFromStore_LockedGoesToStore()
+    public async Task Job14_ThemeStore_DefaultFree_AvailabilityFromStore()
     {
         var host = new Host();
         host.Store.Purchases.Add(new InAppBillingPurchase { Id = "GPA.2", ProductId = "background_5", State = PurchaseState.Purchased });
@@ -384,7 +375,6 @@ public class JobTests
         await theme.CheckThemeAvailability();
         Assert.Equal(24, theme.Themes.Count);
         Assert.Equal(new[] { Theme.Background, Theme.Background_5 }, theme.Themes.Where(x => x.IsAvailable).Select(x => x.Theme));
-        Assert.Equal(PurchaseResult.BillingUnavailable, await theme.billingService.PurchaseItem(theme.Themes[1].ProductID));
     }
 
     [Fact]

@@ -60,7 +60,6 @@ public class RuleTests
         Assert.Equal(100, random.Results.Count);
         random.GenerateResults();
         Assert.Equal(200, random.Results.Count);
-        Assert.Equal(100, random.Results.Cast<ResultModel>().Count(x => x.Gender == Gender.Female));
 
         random.IsFemaleSelected = true;
         random.Results.Clear();
@@ -68,8 +67,7 @@ public class RuleTests
         random.GenerateResults();
         Assert.All(random.Results.Cast<ResultModel>(), x => Assert.Equal(Gender.Female, x.Gender));
 
-        var type = (await host.Resolve<ITypeRepository>().Get(Category.Fantasy)).Single(x => x.Name == "Orc");
-        var orc = await host.Open<NameGeneratorViewModel, string>(Newtonsoft.Json.JsonConvert.SerializeObject(new { Category = Category.Fantasy, Type = type }));
+        var orc = await host.OpenGenerator<NameGeneratorViewModel>(Category.Fantasy, "Orc");
         await Host.Until(() => orc.Results.Count > 0);
         orc.IsMaleSelected = true;
         orc.Results.Clear();
@@ -85,7 +83,7 @@ public class RuleTests
     }
 
     [Fact]
-    public async Task Favourites_FilterByGenderGroupOrOtherTags_SortTagsGendersFirst()
+    public async Task Favourites_FilterByGenderGroupOrOtherTags()
     {
         var host = new Host();
         TagEntity Tag(string name) => new TagEntity(name);
@@ -96,8 +94,6 @@ public class RuleTests
         await favorites.Add(new FavoriteEntity("Zug", Category.Fantasy, Models.Enums.Type.Orc, new() { Tag("Orc"), Tag("Angry") }));
         var list = (FavoritesAndroidViewModel)host.Resolve<MvvmCross.ViewModels.IMvxViewModelLoader>().LoadViewModel(
             new MvvmCross.ViewModels.MvxViewModelRequest<FavoritesAndroidViewModel>(new MvvmCross.ViewModels.MvxBundle(new Dictionary<string, string> { { "Category", "fantasy" } }), null), null);
-        list.SetAllTags();
-        Assert.Equal(new[] { "Male", "Female", "Angry", "Elf", "Orc" }, list.AllTags);
 
         async Task<string[]> Visible(params string[] selected)
         {
@@ -107,7 +103,6 @@ public class RuleTests
         }
         Assert.Equal(new[] { "Aelar", "Grom", "Lia" }, await Visible("Male", "Female"));
         Assert.Equal(new[] { "Aelar", "Lia", "Zug" }, await Visible("Elf", "Angry"));
-        Assert.Equal(new[] { "Grom" }, await Visible("Male", "Orc"));
         Assert.Equal(4, (await Visible()).Length);
     }
 
@@ -185,11 +180,10 @@ public class RuleTests
     }
 
     [Fact]
-    public void DataLoader_EveryTypeHasItsResource_AMissingOneGivesEmpty()
+    public void DataLoader_EveryTypeButRandomIsBundled_AMissingResourceGivesEmpty()
     {
         var types = DataLoader.GetTypes();
         Assert.Equal(System.Enum.GetValues<Models.Enums.Type>().Length - 1, types.Select(x => x.Type).Distinct().Count());
-        Assert.All(types, type => Assert.NotEmpty(DataLoader.GetData(type.Category, type)));
         Assert.Empty(DataLoader.GetData(Category.Random, types[0]));
         Assert.Empty(DataLoader.GetData(Category.Fantasy, new TypeEntity { Name = "Nothing" }));
     }

@@ -52,6 +52,12 @@ public class JobTests
         Assert.Equal(2, SettingsService.AppRunCount);
         Assert.True((await again.Resolve<ITypeRepository>().Get(Category.Fantasy)).Single(x => x.Name == "Elf").IsStarred);
         Assert.Equal(DataLoader.GetTags().Count, (await again.Resolve<ITagRepository>().GetAll()).Count);
+
+        // A reload that fails part way is not counted as done, so the next start tries again.
+        var broken = new Host();
+        await broken.Resolve<IDatabaseService>().Connection.DropTableAsync<DataEntity>();
+        Assert.IsType<PrivacyViewModel>(await broken.StartUp());
+        Assert.Equal(0, SettingsService.CurrentVersion);
     }
 
     [Fact]
@@ -190,6 +196,12 @@ public class JobTests
 
         generator.SelectResultCommand.Execute(name);
         await Host.Until(() => other.Favorites.Count == 0);
+
+        // Saved again, it is left out when Random names are opened once more.
+        generator.SelectResultCommand.Execute(name);
+        await Host.Until(() => other.Favorites.Count == 1);
+        var again = await host.OpenRandomNames();
+        Assert.DoesNotContain(name.Name, again.allMaleNames.Concat(again.allFemaleNames).Select(x => x.Name));
     }
 
     [Fact]
@@ -318,10 +330,18 @@ public class JobTests
         host.FirstButton!();
         await Host.Until(() => tags.Tags!.All(x => x.IsCustomTag));
         Assert.False(SettingsService.IsSystemTagsSelected);
+        await tags.SearchItems("");
+        Assert.Equal("Champion", tags.Tags!.Single().Name);
         tags.ShowFilterOptions();
         host.CheckBoxes.ForEach(x => x.IsChecked = true);
         host.FirstButton!();
         await Host.Until(() => tags.Tags!.Count > 1);
+
+        // Opened again after a start whose saved filter shows custom tags only.
+        SettingsService.IsSystemTagsSelected = false;
+        var reopened = await host.Open<TagsViewModel>();
+        await Host.Until(() => reopened.Tags != null);
+        Assert.All(reopened.Tags!, x => Assert.True(x.IsCustomTag));
 
         tags.DeleteTag(tags.Tags!.Single(x => x.Name == "Champion"));
         host.FirstButton!();

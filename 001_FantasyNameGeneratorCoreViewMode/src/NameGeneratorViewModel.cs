@@ -74,7 +74,8 @@ public class NameGeneratorViewModel : BaseViewModel<string>
             using (loaderService.Loading("Loading data..."))
             {
                 // Loaded before names are built because every name is checked against this list.
-                favorites = await _favoriteRepository.GetAll(category);
+                // Random favourites are stored under Other, so that is where they are read.
+                favorites = await _favoriteRepository.GetAll(category == Category.Random ? Category.Other : category);
                 DataNameModel res = await GetData();
                 if (res.MaleFirstValues != null)
                 {

@@ -26,9 +26,9 @@ namespace FantasyNameGenerator.Core.ViewModels
         private readonly IFavoriteRepository _favoriteRepository;
         public readonly ITagRepository tagRepository;
         /// <summary>
-        /// Static, so the chosen filter survives across instances of this screen. It starts with
-        /// both filters and is only replaced after the filter popup is confirmed, not read back
-        /// from SettingsService.
+        /// Static, so the chosen filter survives across instances of this screen. Each instance
+        /// starts from the filter saved in SettingsService, which the filter popup writes when it
+        /// is confirmed.
         /// </summary>
         private static List<Filter> selectedFilterOptions = new List<Filter>
         {
@@ -43,6 +43,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             this.tagRepository = tagRepository;
             this._favoriteRepository = favoriteRepository;
             this.filters = GetDefaultFilterOptions();
+            selectedFilterOptions = filters.Where(x => x.IsChecked).Select(x => (Filter)x.EnumValue).ToList();
         }
 
         public override void ViewCreated()
@@ -81,6 +82,8 @@ namespace FantasyNameGenerator.Core.ViewModels
                     .Where(x => x.ToString().RemovePolishChars().Contains(value.RemovePolishChars()))
                     .ToList();
             }
+            // The chosen filter and the order of LoadTags hold for the search too.
+            Tags = Tags.Where(x => selectedFilterOptions.Contains(x.IsCustomTag ? Filter.CustomTags : Filter.SystemTags)).OrderBy(x => x.ToString()).ToList();
             RefreshTagsEvent?.Invoke(this, EventArgs.Empty);
         }
 

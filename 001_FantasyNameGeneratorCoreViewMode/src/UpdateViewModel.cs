@@ -87,6 +87,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                     catch (System.Exception exception)
                     {
                         logger.LogError(exception, string.Empty);
+                        updateResult = false;
                     }
                 }
 

@@ -40,6 +40,7 @@ public class JobTests
             Assert.Contains(await types.Get(bundled.Category), x => x.Type == bundled.Type);
             var data = await host.Resolve<IDataRepository>().Get(bundled.Category, bundled.Type);
             Assert.NotEmpty(data.SerializedValues != null ? data.Values : data.MaleFirstValues.Concat(data.FemaleFirstValues).Concat(data.MaleSecondValues).Concat(data.FemaleSecondValues).ToList());
+            Assert.Null(data.SerializedValues != null ? data.MaleFirstValues : data.Values);
         }
         var elf = (await types.Get(Category.Fantasy)).Single(x => x.Name == "Elf");
         elf.IsStarred = true;

@@ -38,19 +38,19 @@ namespace FantasyNameGenerator.Models
         /// null column gives null.
         /// </summary>
         [Ignore]
-        public List<string> MaleFirstValues => JsonConvert.DeserializeObject<List<string>>(SerializedMaleFirstValues);
+        public List<string> MaleFirstValues => SerializedMaleFirstValues == null ? null : JsonConvert.DeserializeObject<List<string>>(SerializedMaleFirstValues);
 
         [Ignore]
-        public List<string> MaleSecondValues => JsonConvert.DeserializeObject<List<string>>(SerializedMaleSecondValues);
+        public List<string> MaleSecondValues => SerializedMaleSecondValues == null ? null : JsonConvert.DeserializeObject<List<string>>(SerializedMaleSecondValues);
 
         [Ignore]
-        public List<string> FemaleFirstValues => JsonConvert.DeserializeObject<List<string>>(SerializedFemaleFirstValues);
+        public List<string> FemaleFirstValues => SerializedFemaleFirstValues == null ? null : JsonConvert.DeserializeObject<List<string>>(SerializedFemaleFirstValues);
 
         [Ignore]
-        public List<string> FemaleSecondValues => JsonConvert.DeserializeObject<List<string>>(SerializedFemaleSecondValues);
+        public List<string> FemaleSecondValues => SerializedFemaleSecondValues == null ? null : JsonConvert.DeserializeObject<List<string>>(SerializedFemaleSecondValues);
 
         [Ignore]
-        public List<string> Values => JsonConvert.DeserializeObject<List<string>>(SerializedValues);
+        public List<string> Values => SerializedValues == null ? null : JsonConvert.DeserializeObject<List<string>>(SerializedValues);
 
         /// <summary>
         /// Sets only the four gendered columns; SerializedValues stays null.

@@ -117,7 +117,7 @@ public class Setup : MvxAndroidSetup<FantasyNameGenerator.Core.App>
         // Every event from Debug up goes to both the device log and the Crashlytics sink.
         Log.Logger = new LoggerConfiguration()
                      .MinimumLevel.Debug()
-                     .WriteTo.AndroidLog(outputTemplate: "[{Level}] {Message:l{NewLine:l}{Exception:l}")
+                     .WriteTo.AndroidLog(outputTemplate: "[{Level}] {Message:l}{NewLine:l}{Exception:l}")
                      .WriteTo.Sink(crashlytics)
                      .CreateLogger();
         return new SerilogLoggerFactory();

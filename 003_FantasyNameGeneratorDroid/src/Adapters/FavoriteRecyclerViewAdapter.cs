@@ -27,10 +27,12 @@ public class FavoriteRecyclerViewAdapter : RecyclerView.Adapter, IItemTouchHelpe
         _dragStartListener = dragStartListener;
         this.fragment = fragment;
         viewModel = fragment.ViewModel;
-        // Stable ids let RecyclerView keep views across data changes; GetItemId is not overridden
-        // here, so ids come from the base adapter.
+        // Stable ids let RecyclerView keep views across data changes; GetItemId gives each
+        // favourite's id.
         HasStableIds = true;
     }
+
+    public override long GetItemId(int position) => BitConverter.ToInt64(viewModel.Favorites[position].Id.ToByteArray(), 0);
 
     public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
     {
@@ -211,7 +213,7 @@ public class FavoriteRecyclerViewAdapter : RecyclerView.Adapter, IItemTouchHelpe
                 isBusy = true;
 
                 _adapter.viewModel.Favorites.Insert(deletedItemPosition, _item);
-                _adapter.NotifyItemRemoved(deletedItemPosition);
+                _adapter.NotifyItemInserted(deletedItemPosition);
                 // The full refresh rebinds every row after the insert, and the filter below then
                 // reapplies visibility to the restored item.
                 _adapter.NotifyDataSetChanged();

@@ -131,8 +131,8 @@ namespace FantasyNameGenerator.Droid.Views
 
         private void RequestReview()
         {
-            // At most one prompt a day, and only after more than ten runs.
-            if (SettingsService.LastRequestReviewDate < DateTime.Today && SettingsService.AppRunCount > 10)
+            // At most one prompt a (local) day, and only after more than ten runs.
+            if (SettingsService.LastRequestReviewDate.ToLocalTime() < DateTime.Today && SettingsService.AppRunCount > 10)
             {
                 SettingsService.LastRequestReviewDate = DateTime.UtcNow;
                 Plugin.StoreReview.CrossStoreReview.Current.RequestReview(false);

@@ -12,13 +12,17 @@ namespace FantasyNameGenerator.Droid.Views
     /// </summary>
     public class ThemeFragment : Fragment
     {
-        private ThemeModel _theme;
-
         [BindView(Resource.Id.imageview_themefragment)] ImageView imageView;
+
+        /// <summary>
+        /// Used by the system when it recreates the page; the background comes back with Arguments.
+        /// </summary>
+        public ThemeFragment() { }
 
         public ThemeFragment(ThemeModel theme)
         {
-            _theme = theme;
+            Arguments = new Bundle();
+            Arguments.PutString(nameof(ThemeModel.Background), theme.Background);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -29,7 +33,7 @@ namespace FantasyNameGenerator.Droid.Views
             // The drawable is looked up by name at run time; a name with no matching drawable
             // gives id 0 and no image.
             imageView.SetImageResource(Activity.Resources.GetIdentifier(
-                _theme.Background,
+                Arguments.GetString(nameof(ThemeModel.Background)),
                 "drawable",
                 Activity.PackageName));
 

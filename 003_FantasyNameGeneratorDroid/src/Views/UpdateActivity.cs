@@ -49,8 +49,8 @@ namespace FantasyNameGenerator.Droid.Views
 
             try
             {
-                // If the update check cannot even start, the error is only logged and Conitinue is
-                // never called.
+                // If the update check cannot even start, the error is logged and the app continues
+                // as it does when the check fails.
                 appUpdateManager = AppUpdateManagerFactory.Create(this);
                 var task = appUpdateManager.AppUpdateInfo;
                 task.AddOnSuccessListener(this);
@@ -59,6 +59,7 @@ namespace FantasyNameGenerator.Droid.Views
             catch (Exception ex)
             {
                 ViewModel.logger.LogError(ex, "");
+                Conitinue();
             }
         }
 

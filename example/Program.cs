@@ -1,4 +1,4 @@
-// The console host: does the Android head's part (003's Setup, presenter and views) on a machine
+// The console host: does the Android head's part (its Setup, presenter and views) on a machine
 // without Android. It registers the platform services as console stand-ins, starts App, shows each
 // screen that navigation presents, and turns typed lines into the calls a view makes.
 using System.Collections;
@@ -65,7 +65,7 @@ while (true)
 /// </summary>
 class ConsoleHost : IMvxViewPresenter
 {
-    // The fragments that MainActivity hosts as tabs (their MvxTabLayoutPresentation in 003).
+    // The fragments that MainActivity hosts as tabs (their MvxTabLayoutPresentation in the Android head).
     private static readonly Type[] Tabs = { typeof(HomeViewModel), typeof(FavoritesViewModel), typeof(SettingsViewModel) };
     // The category pages that FavoritesFragment builds, in its order.
     private static readonly string[] FavoritePages = { "Ancient", "Fantasy", "Items", "Place", "Real", "Other" };

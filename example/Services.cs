@@ -1,4 +1,4 @@
-// Console stand-ins for the platform services that the Android head registers (003 Services/:
+// Console stand-ins for the platform services that the Android head registers (its Services/:
 // DatabaseService, HelperService, PopupService), used by the console host in Program.cs.
 using System.Net.NetworkInformation;
 using FantasyNameGenerator.Models;
@@ -8,7 +8,7 @@ using SQLite;
 
 namespace FantasyNameGenerator.Example;
 
-/// <summary>The app's SQLite file in the data folder, as 003's DatabaseService keeps it in the app's files.</summary>
+/// <summary>The app's SQLite file in the data folder, as the Android head's DatabaseService keeps it in the app's files.</summary>
 public class DatabaseService : IDatabaseService
 {
     private readonly string _path;
@@ -19,7 +19,7 @@ public class DatabaseService : IDatabaseService
     public SQLiteAsyncConnection Connection => _connection ??= new SQLiteAsyncConnection(_path, true);
 }
 
-/// <summary>Console stand-in for 003's HelperService: prints what the phone would open.</summary>
+/// <summary>Console stand-in for the Android head's HelperService: prints what the phone would open.</summary>
 public class HelperService : IHelperService
 {
     public string VersionName => typeof(HelperService).Assembly.GetName().Version.ToString(3);
@@ -38,7 +38,7 @@ public class HelperService : IHelperService
 }
 
 /// <summary>
-/// Console stand-in for 003's PopupService: prints toasts and popups; a popup takes its answer
+/// Console stand-in for the Android head's PopupService: prints toasts and popups; a popup takes its answer
 /// from the next typed line (Answer).
 /// </summary>
 public class PopupService : IPopupService

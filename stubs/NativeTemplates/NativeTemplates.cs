@@ -1,6 +1,6 @@
 // Stand-in for Google's native ad templates (TemplateView, NativeTemplateStyle), which Google
 // publishes only as source and no package registry serves. A plain view: it takes the template's
-// background and shows the ad's headline. Compiled into the Android head (003) only.
+// background and shows the ad's headline. Compiled into the Android head only.
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Runtime;

@@ -21,8 +21,8 @@ public class MyNativeAdView : FrameLayout
     /// </summary>
     void Init(NativeAd nativeAd)
     {
-        var view = (LayoutInflater)Context.GetSystemService("layout_inflater");
-        var container = view.Inflate(Resource.Layout.item_native_ad, this) as FrameLayout;
+        var inflater = (LayoutInflater)Context.GetSystemService("layout_inflater");
+        var container = inflater.Inflate(Resource.Layout.item_native_ad, this) as FrameLayout;
 
         var template = container.FindViewById<TemplateView>(Resource.Id.my_template_native);
         // The template background is always white, whatever app theme is selected.

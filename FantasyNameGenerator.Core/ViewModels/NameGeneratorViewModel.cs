@@ -76,19 +76,19 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                 // Loaded before names are built because every name is checked against this list.
                 // Random favourites are stored under Other, so that is where they are read.
                 favorites = await _favoriteRepository.GetAll(category == Category.Random ? Category.Other : category);
-                DataNameModel res = await GetData();
-                if (res.MaleFirstValues != null)
+                DataNameModel data = await GetData();
+                if (data.MaleFirstValues != null)
                 {
                     // Both name parts are shuffled and the combined list is shuffled again below.
                     // For example, 3 first parts and 4 second parts give 12 candidates, minus any
                     // already saved as favourites.
-                    foreach (string x in res.MaleFirstValues.OrderBy(x => Guid.NewGuid()))
+                    foreach (string first in data.MaleFirstValues.OrderBy(x => Guid.NewGuid()))
                     {
-                        if (res.MaleSecondValues != null)
+                        if (data.MaleSecondValues != null)
                         {
-                            foreach (string y in res.MaleSecondValues.OrderBy(x => Guid.NewGuid()))
+                            foreach (string second in data.MaleSecondValues.OrderBy(x => Guid.NewGuid()))
                             {
-                                string fullName = x + " " + y;
+                                string fullName = first + " " + second;
                                 // Favourites are excluded up front, so saved names never appear in
                                 // a fresh pool.
                                 if (!favorites.Any(x => x.Name == fullName))
@@ -99,9 +99,9 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                         }
                         else
                         {
-                            if (!favorites.Any(f => f.Name == x))
+                            if (!favorites.Any(f => f.Name == first))
                             {
-                                allMaleNames.Add(new ResultModel(x, Gender.Male, false));
+                                allMaleNames.Add(new ResultModel(first, Gender.Male, false));
                             }
                         }
                     }
@@ -109,15 +109,15 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                     allMaleNames = allMaleNames.OrderBy(x => Guid.NewGuid()).ToList();
                 }
 
-                if (res.FemaleFirstValues != null)
+                if (data.FemaleFirstValues != null)
                 {
-                    foreach (string x in res.FemaleFirstValues.OrderBy(x => Guid.NewGuid()))
+                    foreach (string first in data.FemaleFirstValues.OrderBy(x => Guid.NewGuid()))
                     {
-                        if (res.FemaleSecondValues != null)
+                        if (data.FemaleSecondValues != null)
                         {
-                            foreach (string y in res.FemaleSecondValues.OrderBy(x => Guid.NewGuid()))
+                            foreach (string second in data.FemaleSecondValues.OrderBy(x => Guid.NewGuid()))
                             {
-                                string fullName = x + " " + y;
+                                string fullName = first + " " + second;
                                 if (!favorites.Any(x => x.Name == fullName))
                                 {
                                     allFemaleNames.Add(new ResultModel(fullName, Gender.Female, false));
@@ -126,9 +126,9 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                         }
                         else
                         {
-                            if (!favorites.Any(f => f.Name == x))
+                            if (!favorites.Any(f => f.Name == first))
                             {
-                                allFemaleNames.Add(new ResultModel(x, Gender.Female, false));
+                                allFemaleNames.Add(new ResultModel(first, Gender.Female, false));
                             }
                         }
                     }
@@ -313,11 +313,11 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                     // With no gender filter the gender flips on every slot, so batches alternate;
                     // with a filter the chosen gender is fixed. IsMaleSelected wins if both flags
                     // are set.
-                    Gender g = !IsMaleSelected && !IsFemaleSelected ?
+                    Gender gender = !IsMaleSelected && !IsFemaleSelected ?
                                lastGender == Gender.Male ? Gender.Female : Gender.Male :
                                IsMaleSelected ? Gender.Male : Gender.Female;
 
-                    if (g == Gender.Male)
+                    if (gender == Gender.Male)
                     {
                         if (maleNames.Any())
                         {
@@ -330,7 +330,7 @@ public class NameGeneratorViewModel : BaseViewModel<string>
                             femaleNames.RemoveAt(0);
                         }
                     }
-                    else if (g == Gender.Female)
+                    else if (gender == Gender.Female)
                     {
                         if (femaleNames.Any())
                         {
@@ -346,16 +346,16 @@ public class NameGeneratorViewModel : BaseViewModel<string>
 
                     // lastGender is updated even when a slot added nothing, so alternation
                     // continues from this slot into the next batch.
-                    lastGender = g;
+                    lastGender = gender;
                 }
             }
 
             // Results is rebuilt as a new collection holding old plus new items. Assigning it
             // through SetProperty raises the change notification, so the list grows instead of
             // being replaced.
-            List<BaseResultModel> res = Results.ToList();
-            res.AddRange(results);
-            Results = new MvxObservableCollection<BaseResultModel>(res);
+            List<BaseResultModel> allResults = Results.ToList();
+            allResults.AddRange(results);
+            Results = new MvxObservableCollection<BaseResultModel>(allResults);
         }
         catch (Exception ex)
         {

@@ -88,12 +88,11 @@ namespace FantasyNameGenerator.Core.ViewModels
                     // the first pass of names runs out.
                     favorites = await _favoriteRepository.GetAll(category);
 
-                    // The local "values" shadows the field; only the field feeds GenerateResults.
-                    var values = await _dataRepository.Get(category, Type.Type);
+                    var data = await _dataRepository.Get(category, Type.Type);
 
-                    foreach (var id in values.Values.OrderBy(x => Guid.NewGuid()))
+                    foreach (var value in data.Values.OrderBy(x => Guid.NewGuid()))
                     {
-                        allValues.Add(new ResultModel(id));
+                        allValues.Add(new ResultModel(value));
                     }
 
                     // The field gets its own shuffle of allValues, so the display order differs

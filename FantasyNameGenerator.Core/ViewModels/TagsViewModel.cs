@@ -248,13 +248,13 @@ namespace FantasyNameGenerator.Core.ViewModels
                                         foreach (var favorite in favorites)
                                         {
                                             var favoriteTags = favorite.Tags;
-                                            var tagToRemove = favoriteTags?.FirstOrDefault(x => x.Id == tag.Id);
-                                            if (tagToRemove != null)
+                                            var tagToRename = favoriteTags?.FirstOrDefault(x => x.Id == tag.Id);
+                                            if (tagToRename != null)
                                             {
                                                 // The saved entry keeps its own copy of the tag, so
                                                 // the new name is copied in and re-serialized; the
                                                 // tag row update alone does not change it.
-                                                tagToRemove.Name = tag.Name;
+                                                tagToRename.Name = tag.Name;
                                                 favorite.SerializedTags = JsonConvert.SerializeObject(favoriteTags);
                                                 await _favoriteRepository.Update(favorite);
                                             }

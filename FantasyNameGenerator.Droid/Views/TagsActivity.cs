@@ -73,10 +73,10 @@ namespace FantasyNameGenerator.Droid.Views
                 MenuInflater.Inflate(Resource.Menu.tags_menu, menu);
 
                 UpdateMenuItemColor(menu.FindItem(Resource.Id.action_filter), Color.White);
-                var SearchItem = menu.FindItem(Resource.Id.action_search);
+                var searchItem = menu.FindItem(Resource.Id.action_search);
                 // The action view is a Java object, so it needs JavaCast rather than a C# cast to
                 // reach the AppCompat SearchView.
-                searchView = SearchItem.ActionView.JavaCast<AndroidX.AppCompat.Widget.SearchView>();
+                searchView = searchItem.ActionView.JavaCast<AndroidX.AppCompat.Widget.SearchView>();
                 searchView.QueryTextChange += SearchView_QueryTextChange;
             }
             catch (Exception ex)

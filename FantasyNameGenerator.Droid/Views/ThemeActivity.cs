@@ -66,7 +66,7 @@ namespace FantasyNameGenerator.Droid.Views
             });
         }
 
-        public void OnConfigureTab(TabLayout.Tab tab, int positon) { }
+        public void OnConfigureTab(TabLayout.Tab tab, int position) { }
 
         [CheeseBind.OnClick(Resource.Id.select_button_layout)]
         private void SelectButton_Click(object sender, EventArgs e)

@@ -33,7 +33,7 @@ namespace FantasyNameGenerator.Droid.Views
             // continues whatever the update flow's result was.
             if (requestCode == 1155)
             {
-                Conitinue();
+                Continue();
             }
         }
 
@@ -59,7 +59,7 @@ namespace FantasyNameGenerator.Droid.Views
             catch (Exception ex)
             {
                 ViewModel.logger.LogError(ex, "");
-                Conitinue();
+                Continue();
             }
         }
 
@@ -86,7 +86,7 @@ namespace FantasyNameGenerator.Droid.Views
                     return;
                 }
 
-                Conitinue();
+                Continue();
             }
         }
 
@@ -95,12 +95,12 @@ namespace FantasyNameGenerator.Droid.Views
             ViewModel.logger.LogTrace(TAG + ".OnFailure");
             ViewModel.logger.LogError(ex, "");
 
-            Conitinue();
+            Continue();
         }
 
-        private void Conitinue()
+        private void Continue()
         {
-            ViewModel.logger.LogTrace(TAG + ".Conitinue");
+            ViewModel.logger.LogTrace(TAG + ".Continue");
 
             // If the ad manager handles the fetch itself, the loaded and failed events move things
             // on. Otherwise the app waits 2 s, then tries to show a cached ad on the UI thread,

@@ -78,12 +78,11 @@ public class Setup : MvxAndroidSetup<FantasyNameGenerator.Core.App>
     {
         base.InitializeFirstChance(iocProvider);
 
-        // Replaces the default single view model cache with OverrideSingleViewModelCache.
         Mvx.IoCProvider.RegisterSingleton<IPopupService>(new PopupService());
         Mvx.IoCProvider.RegisterSingleton<IHelperService>(new HelperService());
         Mvx.IoCProvider.RegisterSingleton<IDatabaseService>(new DatabaseService());
 
-        // Setup single view model
+        // Replaces the default single view model cache with OverrideSingleViewModelCache.
         Mvx.IoCProvider.RegisterSingleton<IMvxSingleViewModelCache>(new OverrideSingleViewModelCache());
     }
 

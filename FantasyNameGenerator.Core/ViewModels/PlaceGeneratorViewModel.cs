@@ -120,7 +120,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             }
             catch (Exception exception)
             {
-                logger.LogError((exception), "");
+                logger.LogError(exception, "");
             }
         }
 
@@ -169,7 +169,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             }
             catch (Exception exception)
             {
-                logger.LogError((exception), "");
+                logger.LogError(exception, "");
             }
         }
 
@@ -194,7 +194,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             }
             catch (Exception exception)
             {
-                logger.LogError((exception), "");
+                logger.LogError(exception, "");
             }
         }));
 
@@ -244,7 +244,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             }
             catch (Exception exception)
             {
-                logger.LogError((exception), "");
+                logger.LogError(exception, "");
             }
 
             // Runs after both success and failure, so a loader left open by the ad step is always
@@ -264,7 +264,7 @@ namespace FantasyNameGenerator.Core.ViewModels
             }
             catch (Exception exception)
             {
-                logger.LogError((exception), "");
+                logger.LogError(exception, "");
                 return new List<TagEntity>();
             }
         }

@@ -318,9 +318,7 @@ namespace FantasyNameGenerator.Core.ViewModels
                 {
                     // EnumValue was stored as (int)Filter in GetDefaultFilterOptions, so the cast
                     // restores it.
-                    var filterOptions = filters.Where(x => x.IsChecked).Select(x => (Filter)x.EnumValue).ToList();
-
-                    selectedFilterOptions = filterOptions;
+                    selectedFilterOptions = filters.Where(x => x.IsChecked).Select(x => (Filter)x.EnumValue).ToList();
 
                     // Persisted so the default checkboxes reflect the last confirmed choice.
                     SettingsService.IsSystemTagsSelected = selectedFilterOptions.Contains(Filter.SystemTags);

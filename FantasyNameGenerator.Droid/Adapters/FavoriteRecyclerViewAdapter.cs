@@ -8,6 +8,7 @@ using FantasyNameGenerator.Core.ViewModels;
 using FantasyNameGenerator.Droid.Common;
 using FantasyNameGenerator.Droid.Views;
 using FantasyNameGenerator.Models;
+using Google.Android.Material.Snackbar;
 using JoanZapata.XamarinIconify.Widget;
 
 namespace FantasyNameGenerator.Droid.Adapters;
@@ -206,7 +207,7 @@ public class FavoriteRecyclerViewAdapter : RecyclerView.Adapter, IItemTouchHelpe
             // further deletes are ignored during it.
             await Task.Delay(500);
 
-            _adapter.viewModel.popupService.ShowSnackBar(MainActivity.Instance.coordinatorLayout, $"Item deleted: '{_item.Name}'", -2, "Undo", async () =>
+            _adapter.viewModel.popupService.ShowSnackBar(MainActivity.Instance.coordinatorLayout, $"Item deleted: '{_item.Name}'", Snackbar.LengthIndefinite, "Undo", async () =>
             {
                 // Tapping Undo while another delete is running is ignored, and that undo is lost.
                 if (isBusy) return;

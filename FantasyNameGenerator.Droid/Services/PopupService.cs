@@ -60,8 +60,8 @@ namespace FantasyNameGenerator.Droid.Services
 
                     // GetButton returns null for a button that was never added, so each colour is
                     // applied only when its button is present.
-                    var positiveButton = _alertDialog.GetButton((int)(DialogButtonType.Positive));
-                    var negativeButton = _alertDialog.GetButton((int)(DialogButtonType.Negative));
+                    var positiveButton = _alertDialog.GetButton((int)DialogButtonType.Positive);
+                    var negativeButton = _alertDialog.GetButton((int)DialogButtonType.Negative);
                     var softInput = activity.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
 
                     if (positiveButton != null)
@@ -424,7 +424,7 @@ namespace FantasyNameGenerator.Droid.Services
         /// </summary>
         private ISpanned GetHtmlText(string text)
         {
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 return Html.FromHtml("<font color='#ffffff'>" + text + "</font>", FromHtmlOptions.ModeLegacy);
 

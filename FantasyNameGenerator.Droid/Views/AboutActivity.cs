@@ -24,7 +24,7 @@ namespace FantasyNameGenerator.Droid.Views
 
             // On API 24 and later FromHtml needs a mode flag; the legacy mode keeps the older
             // parsing behaviour.
-            attributeTextView.TextFormatted = (int)Android.OS.Build.VERSION.SdkInt >= 24 ? Html.FromHtml(GetString(Resource.String.data_from_textview_text), FromHtmlOptions.ModeLegacy) : Html.FromHtml(GetString(Resource.String.data_from_textview_text));
+            attributeTextView.TextFormatted = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.N ? Html.FromHtml(GetString(Resource.String.data_from_textview_text), FromHtmlOptions.ModeLegacy) : Html.FromHtml(GetString(Resource.String.data_from_textview_text));
         }
     }
 }

@@ -107,7 +107,7 @@ public abstract class BaseActivity<T> : MvxActivity<T> where T : class, IMvxView
         }
 
         var inputMethodManager = (InputMethodManager)GetSystemService(InputMethodService);
-        inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
+        inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
         CurrentFocus.ClearFocus();
     }
 
@@ -131,7 +131,7 @@ public abstract class BaseActivity<T> : MvxActivity<T> where T : class, IMvxView
                 
                 // BlendModeColorFilter needs API 29. Older versions use the PorterDuff overload
                 // with the same SrcAtop mode.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                 {
                     toolbar.NavigationIcon?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
                     toolbar.OverflowIcon?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
@@ -184,7 +184,7 @@ public abstract class BaseActivity<T> : MvxActivity<T> where T : class, IMvxView
         try
         {
             // Uses the same API 29 split as SetToolbar. A null menu item is skipped.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Q)
             {
                 menuItem?.Icon.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
             }

@@ -78,7 +78,7 @@ namespace FantasyNameGenerator.Droid.Views
             {
                 // SDK 29 introduced BlendModeColorFilter; older devices fall back to the
                 // PorterDuff overload.
-                if ((int)Build.VERSION.SdkInt >= 29)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                     menuItem?.Icon.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
                 else
                     menuItem?.Icon.SetColorFilter(color, PorterDuff.Mode.SrcAtop);

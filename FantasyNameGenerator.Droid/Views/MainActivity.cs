@@ -15,7 +15,6 @@ using FantasyNameGenerator.Services;
 using AndroidX.CoordinatorLayout.Widget;
 using CheeseBind;
 using Microsoft.Extensions.Logging;
-using ColorMark = Android.Graphics.Color;
 
 namespace FantasyNameGenerator.Droid.Views
 {

@@ -144,7 +144,7 @@ namespace FantasyNameGenerator.Droid.Views
 
             var chip = (Chip)LayoutInflater.Inflate(Resource.Layout.item_tag, null, false);
 
-            chip.Text = tag.Name.ToString();
+            chip.Text = tag.Name;
 
             // The whole tag is kept as JSON on the view. The click handlers read it back into a
             // copy, so they work on the tag as it was when the chip was built.

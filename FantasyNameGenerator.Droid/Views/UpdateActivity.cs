@@ -80,9 +80,8 @@ namespace FantasyNameGenerator.Droid.Views
             {
                 if (update.UpdateAvailability() == UpdateAvailability.UpdateAvailable && update.IsUpdateTypeAllowed(AppUpdateType.Immediate))
                 {
-                    // The 1 is the immediate update type. Returning here leaves the next step to
-                    // OnActivityResult.
-                    appUpdateManager.StartUpdateFlowForResult(update, 1, this, 1155);
+                    // Returning here leaves the next step to OnActivityResult.
+                    appUpdateManager.StartUpdateFlowForResult(update, AppUpdateType.Immediate, this, 1155);
                     return;
                 }
 

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FantasyNameGenerator.Tests;
 
-/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths that the features rest on.</summary>
 public class RuleTests
 {
     [Theory]

@@ -11,8 +11,8 @@ using Xunit;
 
 namespace FantasyNameGenerator.Tests;
 
-/// <summary>One test a job of JOBS.md, through the view models as App joins them.</summary>
-public class JobTests
+/// <summary>One test a feature of the app, through the view models as App joins them.</summary>
+public class FeatureTests
 {
     /// <summary>A favourites page as FavoritesFragment builds it.</summary>
     private static Task<FavoritesAndroidViewModel> FavoritesList(Host host, Category category)
@@ -26,7 +26,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job01_Start_LoadsDataOnceShowsPrivacyThenMain()
+    public async Task Start_LoadsDataOnceShowsPrivacyThenMain()
     {
         var host = new Host();
         SettingsService.IsProActive = true;
@@ -62,7 +62,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job02_PrivacyConsent_RefusedUntilTicked_ThenMain_LinkOpensBrowser()
+    public async Task PrivacyConsent_RefusedUntilTicked_ThenMain_LinkOpensBrowser()
     {
         var host = new Host();
         var privacy = await host.Open<PrivacyViewModel>();
@@ -80,7 +80,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job03_Main_OpensHomeFavouritesSettings_WarnsOfflineNonPro()
+    public async Task Main_OpensHomeFavouritesSettings_WarnsOfflineNonPro()
     {
         var host = new Host { IsConnected = false };
         var main = await host.Open<MainViewModel>();
@@ -94,7 +94,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job04_Home_MenuOpensCategory_RandomNeedsPro_UpdateInfoOnce()
+    public async Task Home_MenuOpensCategory_RandomNeedsPro_UpdateInfoOnce()
     {
         var host = new Host();
         var home = await host.Open<HomeViewModel>();
@@ -114,7 +114,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job05_TypeList_StarredFirstThenByName_SearchStarAndPick()
+    public async Task TypeList_StarredFirstThenByName_SearchStarAndPick()
     {
         var host = new Host();
         await host.StartUp();
@@ -136,7 +136,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job06_NameGenerator_AlternatesGenders_SavesWithTags_RemovesAndCopies()
+    public async Task NameGenerator_AlternatesGenders_SavesWithTags_RemovesAndCopies()
     {
         var host = new Host();
         await host.StartUp();
@@ -163,7 +163,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job07_PlaceGenerator_SingleListWithoutGenders_Saves()
+    public async Task PlaceGenerator_SingleListWithoutGenders_Saves()
     {
         var host = new Host();
         await host.StartUp();
@@ -181,7 +181,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job08_RandomNames_ProOnly_OneWordFantasyNames_StoredUnderOther()
+    public async Task RandomNames_ProOnly_OneWordFantasyNames_StoredUnderOther()
     {
         var host = new Host();
         await host.StartUp();
@@ -206,7 +206,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job09_Favourites_FollowSaves_FilterByTags_ReorderDeleteCopyEdit()
+    public async Task Favourites_FollowSaves_FilterByTags_ReorderDeleteCopyEdit()
     {
         var host = new Host();
         await host.StartUp();
@@ -246,7 +246,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job10_AddNameByHand_ForTheCategoryShown()
+    public async Task AddNameByHand_ForTheCategoryShown()
     {
         var host = new Host();
         await host.StartUp();
@@ -271,7 +271,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job11_EditFavourite_SavesNameDescriptionTags_UpdatesLists()
+    public async Task EditFavourite_SavesNameDescriptionTags_UpdatesLists()
     {
         var host = new Host();
         await host.StartUp();
@@ -295,7 +295,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job12_Tags_AddEditDelete_DefaultsProtected_FilterKept()
+    public async Task Tags_AddEditDelete_DefaultsProtected_FilterKept()
     {
         var host = new Host();
         await host.StartUp();
@@ -352,7 +352,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job13_Settings_EntriesByPro_RestoreAndNavigation()
+    public async Task Settings_EntriesByPro_RestoreAndNavigation()
     {
         var host = new Host();
         var settings = await host.Open<SettingsViewModel>();
@@ -388,7 +388,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job14_ThemeStore_DefaultFree_AvailabilityFromStore()
+    public async Task ThemeStore_DefaultFree_AvailabilityFromStore()
     {
         var host = new Host();
         host.Store.Purchases.Add(new InAppBillingPurchase { Id = "GPA.2", ProductId = "background_5", State = PurchaseState.Purchased });
@@ -399,7 +399,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job15_UnlockPro_OnlyACompletedPurchaseTurnsProOn()
+    public async Task UnlockPro_OnlyACompletedPurchaseTurnsProOn()
     {
         var host = new Host();
         var pro = await host.Open<ProViewModel>();
@@ -414,7 +414,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Job16_About_ShowsTheVersion()
+    public async Task About_ShowsTheVersion()
     {
         var host = new Host();
         Assert.Equal("1.0.0", (await host.Open<AboutViewModel>()).Version);
